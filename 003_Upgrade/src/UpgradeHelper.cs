@@ -499,8 +499,9 @@ namespace Upgrade
                     //如果不是自动升级
                     if (!uc.AutoUpgrade)
                     {
-                        OutputLog("使用手工模式更新 跟新地址为:" + uc.UpgradeLog);
-                        us.UpgradeLog = uc.UpgradeLog;
+                        OutputLog("使用手工模式更新 跟新地址为:" + uc.UpgradeUrl);
+                        us.UpgradeUrl = uc.UpgradeUrl;
+                        us.UpgradeUrl_jp = uc.UpgradeUrl_jp;
                         break;
                     }
 
