@@ -85,7 +85,7 @@ namespace TelbeLor
 
         private void Contact_RequestNavigate(object sender, System.Windows.Navigation.RequestNavigateEventArgs e)
         {
-            Process.Start(String.Format("mailto:{0}", e.Uri));
+            Process.Start(new ProcessStartInfo(String.Format("mailto:{0}", e.Uri)) { UseShellExecute = true });
             e.Handled = true;
         }
     }

@@ -98,10 +98,10 @@ namespace TelbeLor
                     int second = Convert.ToInt32(matchText.Groups[3].Value);
                     int Millisec = Convert.ToInt32(matchText.Groups[4].Value);
 
-                    // For example, time=00:01:30.50 gives 90 s * 1000 + 50 = 90050 ms. Against a
-                    // duration of 180000 ms, the reported percent is 90050*100/180000 = 50, using
-                    // integer division.
-                    UInt64 Duration = (UInt64)((hour * 60 + minut) * 60 + second) * 1000 + (UInt64)Millisec;
+                    // The fraction is in hundredths of a second. For example, time=00:01:30.50 gives
+                    // 90 s * 1000 + 50 * 10 = 90500 ms. Against a duration of 180000 ms, the reported
+                    // percent is 90500*100/180000 = 50, using integer division.
+                    UInt64 Duration = (UInt64)((hour * 60 + minut) * 60 + second) * 1000 + (UInt64)Millisec * 10;
 
                     //返回进度
                     if (ConvertPosition != null)
@@ -120,7 +120,7 @@ namespace TelbeLor
                     int second = Convert.ToInt32(matchText.Groups[3].Value);
                     int Millisec = Convert.ToInt32(matchText.Groups[4].Value);
 
-                    MusicDuration = (UInt64)((hour * 60 + minut) * 60 + second) * 1000 + (UInt64)Millisec;
+                    MusicDuration = (UInt64)((hour * 60 + minut) * 60 + second) * 1000 + (UInt64)Millisec * 10;
                 }
             }
         }

@@ -17,7 +17,6 @@ using System.Windows.Ink;
 using System.Windows.Controls.Primitives;
 using Newtonsoft.Json;
 using NanQi.Controls;
-using TelbeLor.tag;
 using NewPlaylist;
 using System.Drawing.Imaging;
 
@@ -342,7 +341,7 @@ namespace TelbeLor
                         DateSortMenu.IsEnabled = false;
                         ListSortMenu.IsEnabled = true;
                         IconsSortMenu.IsEnabled = true;
-                        if(PublicStaticParams.ListDisplayStyle == PublicStaticParams.ListDisplayStyleEnum.List)
+                        if(PublicStaticParams.ListDisplayStyle == PublicStaticParams.EnumListStyle.List)
                         {
                             ListSortMenu.IsChecked = true;
                             IconsSortMenu.IsChecked = false;
@@ -409,7 +408,7 @@ namespace TelbeLor
                     DateSortMenu.IsEnabled = false;
                     ListSortMenu.IsEnabled = true;
                     IconsSortMenu.IsEnabled = true;
-                    if (PublicStaticParams.ListDisplayStyle == PublicStaticParams.ListDisplayStyleEnum.List)
+                    if (PublicStaticParams.ListDisplayStyle == PublicStaticParams.EnumListStyle.List)
                     {
                         ListSortMenu.IsChecked = true;
                         IconsSortMenu.IsChecked = false;

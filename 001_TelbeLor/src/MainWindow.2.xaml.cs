@@ -17,13 +17,8 @@ using Microsoft.Win32;
 using NewPlaylist;
 using Upgrade;
 using TelbeLor.@global;
-using TelbeLor.music;
-using TelbeLor.options;
-using TelbeLor.player;
-using TelbeLor.powershutdown;
 using TelbeLor.style;
 using TelbeLor.youtube;
-using Bookmark = NewPlaylist.Bookmark;
 using Size = System.Windows.Size;
 
 namespace TelbeLor
@@ -80,7 +75,7 @@ namespace TelbeLor
             PublicStaticParams.FreeRegister = false;
 
             string ModnulePath = System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName;
-            string MajorExeVersion = UpgradeConfig.GetMajorExeVersion(ModnulePath);
+            string MajorExeVersion = global::Upgrade.UpgradeConfig.GetMajorExeVersion(ModnulePath);
 
             if (!string.IsNullOrWhiteSpace(XmlInstance.RegisterLicense)
                 && PublicStaticParams.LicenseCodeArr.Contains(XmlInstance.RegisterLicense))
@@ -118,7 +113,7 @@ namespace TelbeLor
         }
 
         /// <summary>
-        /// In Free size style, width and height are capped at GetMaxWidth and GetMaxHeight. Setting
+        /// In Normal size style, width and height are capped at GetMaxWidth and GetMaxHeight. Setting
         /// Width or Height raises this event again, so the handler returns, and the re-raised event
         /// copies the capped value to the owner.
         /// </summary>
@@ -126,7 +121,7 @@ namespace TelbeLor
         {
             if (e.WidthChanged)
             {
-                if (PublicStaticParams.WinSizeStyle == PublicStaticParams.WindowSizeStyle.Free)
+                if (PublicStaticParams.WinSizeStyle == PublicStaticParams.WindowSizeStyle.Normal)
                 {
                     double MaxWidth = GetMaxWidth();
                     if (e.NewSize.Width > MaxWidth)
@@ -140,7 +135,7 @@ namespace TelbeLor
 
             if (e.HeightChanged)
             {
-                if (PublicStaticParams.WinSizeStyle == PublicStaticParams.WindowSizeStyle.Free)
+                if (PublicStaticParams.WinSizeStyle == PublicStaticParams.WindowSizeStyle.Normal)
                 {
                     double MaxHeight = GetMaxHeight();
                     if (e.NewSize.Height > MaxHeight)
@@ -267,11 +262,11 @@ namespace TelbeLor
         }
 
         /// <summary>
-        /// The window can be dragged only in Free size style.
+        /// The window can be dragged only in Normal size style.
         /// </summary>
         private void Window_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            if (PublicStaticParams.WinSizeStyle == PublicStaticParams.WindowSizeStyle.Free)
+            if (PublicStaticParams.WinSizeStyle == PublicStaticParams.WindowSizeStyle.Normal)
                 this.DragMove();
         }
 

@@ -7,14 +7,11 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms;
-using TelbeLor.LibrarySpace;
 using TelbeLor.style;
 using LibAirplayWrapper;
-using MedSys.ViewServices;
-using MedSys.Services;
-using DataConvert;
 using LogHeplerNameSpace;
 using Declarations;
+using MediaState = Declarations.MediaState;
 using Window = System.Windows.Window;
 using MenuItem = System.Windows.Controls.MenuItem;
 using TelbeLor.global;
@@ -287,12 +284,12 @@ namespace TelbeLor
                     case ClientEventType.CE_END_VIDEO_STREAM:
                         {
                             // After a video stream ends, the next item plays only when playback
-                            // came from the list and the list mode is not Sequence. Otherwise the
+                            // came from the list and the list mode is not Default. Otherwise the
                             // window type falls back to Default if it was AirSender.
                             StopByUser = true;
                             airpSenderTimer.IsEnabled = false;
                             AirplayingPathList.Clear();
-                            if (PublicStaticParams.PlaylistModeType != PublicStaticParams.PlayListPlayMode.Sequence && PlayMeidaFromList)
+                            if (PublicStaticParams.PlaylistModeType != PublicStaticParams.EnumLoopType.Default && PlayMeidaFromList)
                             {
                                 LoopPlay();
                             }

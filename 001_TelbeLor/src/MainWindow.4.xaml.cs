@@ -8,6 +8,7 @@ using System.Windows.Media;
 using System.Windows.Controls;
 using Microsoft.Win32;
 using Declarations;
+using MediaState = Declarations.MediaState;
 using Declarations.Events;
 using Declarations.Media;
 using Declarations.Players;
@@ -15,22 +16,17 @@ using System.Windows.Input;
 using System.Windows.Media.Animation;
 using System.Collections.Generic;
 using System.Windows.Threading;
-using Server;
 using TelbeLor.global;
 using TelbeLor.style;
 using Implementation;
 using System.Windows.Data;
 using NewPlaylist;
-using TelbeLor.MessageWindow;
 using System.Windows.Shapes;
 using GifImageLib;
-using TelbeLor.FilterResources;
 using NanQi.Controls;
 using Upgrade;
-using AirplayWrapper;
 using System.Net.NetworkInformation;
 using System.Windows.Forms;
-using Microsoft.WindowsAPICodePack.Shell;
 using LibAirplayWrapper;
 using System.Windows.Media.Imaging;
 using ICSharpCode.SharpZipLib.Zip;
@@ -66,7 +62,7 @@ namespace TelbeLor
             }
             if (!iFirst)
             {
-                maxHeight = curMonitor.WorkingArea.Height * PublicStaticParams.DpiX;
+                maxHeight = curMonitor.WorkingArea.Height * PublicStaticParams.DpiY;
             }
             else
             {
@@ -389,9 +385,9 @@ namespace TelbeLor
         {
             // Hook key presses are re-raised as this window's events, and only when there is a
             // subscriber.
-            if (KeyDownEvent != null)
+            if (OnKeyDownEvent != null)
             {
-                KeyDownEvent(sender, e);
+                OnKeyDownEvent(sender, e);
             }
         }
 
@@ -402,9 +398,9 @@ namespace TelbeLor
         /// <param name="e"></param>
         private void On_LWinKeyDownEvent(object sender, System.Windows.Forms.KeyEventArgs e)
         {
-            if (LWinKeyDownEvent != null)
+            if (OnLWinKeyDownEvent != null)
             {
-                LWinKeyDownEvent(sender, e);
+                OnLWinKeyDownEvent(sender, e);
             }
         }
         #endregion
@@ -957,7 +953,7 @@ namespace TelbeLor
         {
             try
             {
-                System.Diagnostics.Process.Start("mailto:support@feedback-desk.example");
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mailto:support@feedback-desk.example") { UseShellExecute = true });
             }
             catch
             {
@@ -1042,7 +1038,7 @@ namespace TelbeLor
                     if (!string.IsNullOrWhiteSpace(strUrl))
                     {
                         // Failures to open the URL are swallowed.
-                        System.Diagnostics.Process.Start(strUrl);
+                        System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(strUrl) { UseShellExecute = true });
                     }
                 }
                 catch

@@ -148,7 +148,7 @@ namespace TelbeLor
                 vlcPlayer.DurationChanged += new EventHandler<MediaDurationChange>(this.vlcPlayer_DurationChanged);
                 vlcPlayer.StateChanged += new EventHandler<MediaStateChange>(vlcPlayer_StateChanged);
                 vlcPlayer.m_player.Events.PlayerPositionChanged += new EventHandler<MediaPlayerPositionChanged>(vlcPlayer_PlayerPositionChanged);
-                this.PlayAirplayVideo(url, 0);
+                this.PlayAirplayVideo(url, (float)startPosition);
                 Statistics.Instance.AirPlay(AirPlayType.video);
             }));
         }
@@ -229,7 +229,7 @@ namespace TelbeLor
         {
             // audioSenderTimer is enabled only on the change from no AirPlay type to audio, not on
             // later audio starts.
-            if (PublicStaticParams.AirPlayingType == PublicStaticParams.AirSenderPlayingType.none)
+            if (PublicStaticParams.AirPlayingType == PublicStaticParams.AirSenderPlayingType.Unknown)
             {
                 this.audioSenderTimer.IsEnabled = true;
             }

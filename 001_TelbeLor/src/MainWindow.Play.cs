@@ -137,7 +137,7 @@ namespace TelbeLor
                             // A new download is started only when the grid view is showing and
                             // exactly one item is selected. The click handler is reused with null
                             // arguments.
-                            if (this.ItemWrap.Visibility == Visibility.Visible && this.ItemWrap.SelectedChildren.Count == 1)
+                            if (this.ItemWrap.Visibility == System.Windows.Visibility.Visible && this.ItemWrap.SelectedChildren.Count == 1)
                             {
                                 this.UrlText.Text = this.ItemWrap.SelectedChildren[0].Url;
                                 this.AnalyzeBtn_Click(null, null);
@@ -567,7 +567,7 @@ namespace TelbeLor
                 return;
             }
 
-            System.Windows.Forms.OpenFileDialog openFile = this.GeneralDialog.NewOpenMediaFileOpenDialog();
+            System.Windows.Forms.OpenFileDialog openFile = GeneralDialog.NewOpenMediaFileOpenDialog();
             if (openFile.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 //打开文件

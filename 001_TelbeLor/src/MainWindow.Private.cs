@@ -225,11 +225,6 @@ namespace TelbeLor
         public static readonly DependencyProperty VlcMediaStateProperty = DependencyProperty.Register("VlcMediaState", typeof(Declarations.MediaState), typeof(MainWindow), new FrameworkPropertyMetadata(new PropertyChangedCallback(VlcMediaStateChange)));
         public static readonly DependencyProperty isSenderPlayerProperty = DependencyProperty.Register("IsSenderPlayer", typeof(bool), typeof(MainWindow), new FrameworkPropertyMetadata(new PropertyChangedCallback(IsSenderPlayerChange)));
 
-        public delegate void InitVlcEvent();
-        public delegate void LanguageChangeEvent();
-        public delegate void WindowPlayingStateChangeEvent();
-        public delegate void WindowPlayingTypeChangeEvent();
-
         public struct YDThreadingWaiting
         {
             public youtube.Parameters param;

@@ -12,14 +12,11 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Interop;
-using TelbeLor.lang;
-using TelbeLor.WrapPanelTest;
 using TelbeLor.global;
 using TelbeLor.style;
 using TelbeLor.youtube;
 using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
-using Microsoft.WindowsAPICodePack.Shell;
 using NewPlaylist;
 using System.Security.Policy;
 using LibAirplayWrapper;
@@ -401,9 +398,9 @@ namespace TelbeLor
                 case Declarations.MediaState.Ended:
                 case Declarations.MediaState.Error:
                     // Error is handled like Ended, so a failed item also moves on. Looping happens
-                    // only when playback started from a list and the mode is not InList. Otherwise
+                    // only when playback started from a list and the mode is not Default. Otherwise
                     // playback stops.
-                    if (PublicStaticParams.PlaylistModeType != PublicStaticParams.PlaylistModeTypeEnum.InList && PlayMeidaFromList)
+                    if (PublicStaticParams.PlaylistModeType != PublicStaticParams.EnumLoopType.Default && PlayMeidaFromList)
                         LoopPlay();
                     else
                         Stop();

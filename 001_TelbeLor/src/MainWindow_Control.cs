@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using Declarations;
+using MediaState = Declarations.MediaState;
 using NewPlaylist;
 using LibAirplayWrapper;
 
@@ -179,7 +180,7 @@ namespace TelbeLor
         /// </summary>
         public void CloseBtn_Click(object sender, RoutedEventArgs e)
         {
-            if (XmlInstance.TrayType == (int)PublicStaticParams.TrayTypeEnum.Backgroud)
+            if (XmlInstance.TrayType == SettingConfigXml.PlayerTrayEnum.MinimizeToTray)
             {
                 HideMainWindow();
             }

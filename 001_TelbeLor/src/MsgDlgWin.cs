@@ -77,7 +77,7 @@ namespace TelbeLor
         /// <param name="e"></param>
         void Benjo_RequestNavigate(object sender, System.Windows.Navigation.RequestNavigateEventArgs e)
         {
-            System.Diagnostics.Process.Start(e.Uri.AbsoluteUri);
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(e.Uri.AbsoluteUri) { UseShellExecute = true });
             // Marked handled so the Hyperlink does not also try to navigate on its own.
             e.Handled = true;
         }

@@ -15,7 +15,6 @@ using System.IO;
 using Declarations.Events;
 using Declarations.Media;
 using TelbeLor.@global;
-using TelbeLor.NewPlaylist;
 
 using System.Threading;
 using System.Windows.Threading;
@@ -1744,7 +1743,7 @@ namespace TelbeLor
                     if (subtitlestrackMenu.Items.Count > 0)
                     {
                         MenuItem menuItem = subtitlestrackMenu.Items[0] as MenuItem;
-                        if (!menuItem.Header.Equals(PublicStaticParams.DisableTrackName))
+                        if (!PublicStaticParams.DisableTrackName.Equals(menuItem.Tag))
                         {
                             MenuItem DisableMenuItemEx = new MenuItem();
                             DisableMenuItemEx.TabIndex = -1;
@@ -1759,7 +1758,7 @@ namespace TelbeLor
                     if (mainWin.SubtitleMenu.Items.Count > 0)
                     {
                         MenuItem menuItem = mainWin.SubtitleMenu.Items[0] as MenuItem;
-                        if (!menuItem.Header.Equals(PublicStaticParams.DisableTrackName))
+                        if (!PublicStaticParams.DisableTrackName.Equals(menuItem.Tag))
                         {
                             MenuItem menuItemEx2 = new MenuItem();
                             menuItemEx2.TabIndex = -1;
@@ -2547,7 +2546,7 @@ namespace TelbeLor
                 int iIndex = 0;
                 foreach (MediaTrack trackInfo in totalTrackInfo)
                 {
-                    if (trackInfo.TrackType == TrackType.Video && iIndex == iPos)
+                    if (trackInfo.TrackType == TrackType.Video && iIndex++ == iPos)
                     {
                         VideoTrack vTrackInfo = trackInfo as VideoTrack;
                         mainWin.InitMeidaSize(vTrackInfo.Width, vTrackInfo.Height, false);                

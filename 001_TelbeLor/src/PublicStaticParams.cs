@@ -29,13 +29,14 @@ namespace TelbeLor
         public static float DefaultDpi = 96;
 
         /// <summary>
-        /// With the default shell execution, a web address given as FileName opens in the user's
-        /// default browser.
+        /// With shell execution, a web address given as FileName opens in the user's default
+        /// browser.
         /// </summary>
         public static void OpenUrl(String url)
         {
             System.Diagnostics.Process process = new System.Diagnostics.Process();
             process.StartInfo.FileName = url;
+            process.StartInfo.UseShellExecute = true;
             process.Start();
         }
 

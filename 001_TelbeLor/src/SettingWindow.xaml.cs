@@ -7,9 +7,7 @@ using Microsoft.Win32;
 using LogHeplerNameSpace;
 using System.IO;
 using NewPlaylist;
-using WplXmlSpace;
 using NanQi.Controls;
-using UpgradeXMl;
 
 using System.Diagnostics;
 using System.Net;
@@ -288,7 +286,7 @@ namespace TelbeLor
             }
 
             // Any position other than 0, including -1 for no selection, is saved as Close.
-            xmlInstance.TrayType = this.CloseplayerCombox.SelectedIndex == 0 ? SettingConfigXml.PlayerTrayEnum.MinisizeTray : SettingConfigXml.PlayerTrayEnum.Close;
+            xmlInstance.TrayType = this.CloseplayerCombox.SelectedIndex == 0 ? SettingConfigXml.PlayerTrayEnum.MinimizeToTray : SettingConfigXml.PlayerTrayEnum.Exit;
             xmlInstance.ScreenShotPath = this.ScreenShotTextBox.Text;
             xmlInstance.ConvertAudioPath = this.VideoTextBox.Text;
 
@@ -363,7 +361,7 @@ namespace TelbeLor
                 if (!ischecked)
                 {
                     airplayit.StopServer();
-                    xmlInstance.AirplayitServiceOpen = true;
+                    xmlInstance.AirplayitServiceOpen = false;
                     PublicStaticParams.AirplayitHasOpen = false;
                 }
                 else
@@ -652,13 +650,13 @@ namespace TelbeLor
                 info.Arguments = "autostartup \"" + exepath + "\"";
                 var ver = Environment.OSVersion.Version;
                 // On major version 6 and later, the runas verb requests elevation. It relies on
-                // UseShellExecute, which is on by default in .NET Framework, so the output
-                // redirects stay off. A declined elevation prompt makes Process.Start throw, which
+                // UseShellExecute, so the output redirects stay off. A declined elevation prompt makes Process.Start throw, which
                 // leads to the revert below.
                 if (ver.Major >= 6)
                 {
                     info.Verb = "runas";
                 }
+                info.UseShellExecute = true;
                 info.WindowStyle = ProcessWindowStyle.Hidden;
                 info.CreateNoWindow = true;
                 info.RedirectStandardError = false;
@@ -693,6 +691,7 @@ namespace TelbeLor
                 {
                     info.Verb = "runas";
                 }
+                info.UseShellExecute = true;
                 info.WindowStyle = ProcessWindowStyle.Hidden;
                 info.CreateNoWindow = true;
                 info.RedirectStandardError = false;

@@ -78,7 +78,7 @@ namespace TelbeLor
                         // LastVersion must parse as a Version. Otherwise the constructor throws
                         // inside this dispatcher callback.
                         Version _last = new Version(us.LastVersion);
-                        Version _current = new Version(UpgradeConfig.GetMajorExeVersion(_exePath));
+                        Version _current = new Version(UpgradeConfig.GetExeVersion(_exePath));
                         // The comparison uses every component, but both versions are shown as
                         // Major.Minor only. For example, 2.1.3 against 2.1.0 reports an update,
                         // yet both are displayed as "2.1".
@@ -127,10 +127,10 @@ namespace TelbeLor
             // Logs_jp.
             switch (sceonfig.LanguageIndex)
             { 
-                case (int)Language.English:                
+                case (int)TelbeLor.Language.English:                
                     list = us.Logs;
                     break;
-                case (int)Language.Japanese:
+                case (int)TelbeLor.Language.Japanese:
                     list = us.Logs_jp;
                     break;               
             }

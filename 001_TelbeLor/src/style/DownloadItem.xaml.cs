@@ -11,7 +11,6 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using System.IO;
 using TelbeLor.youtube;
-using DownloadFileNameSpace;
 using LogHeplerNameSpace;
 
 namespace TelbeLor.style

@@ -340,7 +340,7 @@ namespace TelbeLor.style
         /// Progress arrives off the UI thread, so the update is posted to the dispatcher. The first
         /// report also swaps the button for the progress bar.
         /// </summary>
-        private void ConvertPositionChange(object userdata, double position)
+        private void ConvertPositionChange(object userdata, ulong position)
         {
             this.Dispatcher.BeginInvoke((Action)(delegate()
             {

@@ -365,7 +365,7 @@ namespace TelbeLor.style
 		/// dispatcher. position goes straight into the bar's range, which is 0 to 100 unless set
 		/// otherwise.
 		/// </summary>
-		private void ConvertPositionChange(object userdata, double position)
+		private void ConvertPositionChange(object userdata, ulong position)
 		{
 			Dispatcher.BeginInvoke(new Action(delegate
 			{

@@ -93,7 +93,7 @@ namespace TelbeLor.style
         private void TextBox_GotFocus(object sender, RoutedEventArgs e)
         {
             var tb = e.Source as TextBox;
-            tb.SelectionStart = tb.Text.Equals("Search") ? 0 : tb.Text.Length;
+            tb.SelectionStart = tb.Text.Equals(PublicStaticParams.FindSourceValue("Search_Text")) ? 0 : tb.Text.Length;
             tb.PreviewMouseDown -= TextBox_OnPreviewMouseDown;
         }
 
@@ -111,7 +111,7 @@ namespace TelbeLor.style
             var tb = e.Source as TextBox;
             if (IsDefault)
             {
-                if (tb.Text.Equals("Search"))
+                if (tb.Text.Equals(PublicStaticParams.FindSourceValue("Search_Text")))
                 {
                     tb.Text = "";
                 }

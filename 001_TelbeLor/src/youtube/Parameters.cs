@@ -1,4 +1,3 @@
-using DownLoadTask;
 using System;
 using System.Diagnostics;
 using System.Collections.Generic;
