@@ -8,6 +8,10 @@ namespace NewPlaylist
         /// Unknown is set well apart from the media values, so new types can take 2, 3 and so on
         /// without clashing.
         /// </summary>
-        Unknown = 1000
+        Unknown = 1000,
+        VIDEO = Video,
+        AUDIO = Audio,
+        BOTH = Unknown,
+        YDDownload = Unknown
     }
 }

@@ -664,11 +664,11 @@ namespace NewPlaylist
                 {
                     return null;
                 }
+                index = index + offest;
             }
 
             int add = offest > 0 ? 1 : -1;
-            index = index + offest;
-            while (index < infoList.Count)
+            while (index >= 0 && index < infoList.Count)
             {
                 if (index >= 0 && !infoList[index].Filtered)
                 {

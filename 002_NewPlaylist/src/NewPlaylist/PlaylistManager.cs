@@ -1138,7 +1138,7 @@ namespace NewPlaylist
                                 int hour = Convert.ToInt32(m.Groups[1].Value);
                                 int minute = Convert.ToInt32(m.Groups[2].Value);
                                 int sec = Convert.ToInt32(m.Groups[3].Value);
-                                int msec = Convert.ToInt32(m.Groups[4].Value);
+                                int msec = Convert.ToInt32(m.Groups[4].Value) * 10;
                                 mediaFile.Duration = ((hour * 60 + minute) * 60 + sec) * 1000 + msec;
                             }
                             else

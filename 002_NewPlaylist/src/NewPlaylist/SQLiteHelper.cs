@@ -4,7 +4,6 @@ using System.Text;
 using System.IO;
 using System.Threading;
 using System.Diagnostics;
-using System.Windows.Forms;
 
 using System.Data.SQLite;
 using System.Drawing.Imaging;
