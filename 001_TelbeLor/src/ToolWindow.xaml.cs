@@ -13,6 +13,7 @@ namespace TelbeLor
 
         public ToolWindow()
         {
+            Template = System.Windows.Application.Current.Resources["Tool_Window_Template"] as ControlTemplate;
             this.Loaded += (sender, e) =>
                 {
                     InitializeEvent();
@@ -72,6 +73,7 @@ namespace TelbeLor
 
         public UpdateToolWindow()
         {
+            Template = System.Windows.Application.Current.Resources["Upgrade_Window_Template"] as ControlTemplate;
             this.Loaded += (sender, e) =>
             {
                 InitializeEvent();
