@@ -313,7 +313,7 @@ namespace TelbeLor
 
             //Show mainwindow
             ShowWindowFront();
-            // The URL always starts at position 0, whatever position is passed.
+            // The URL starts at the position the sender gave.
             vlcPlayer.PlayUrl(path, Position);
             PlayingWindowType = PublicStaticParams.PlayingWindowTypeEnum.Airplay_Video;
         }

@@ -145,12 +145,11 @@ namespace TelbeLor
         }
 
         /// <summary>
-        /// Plays a network address; it always starts from the beginning, whatever position is
-        /// passed.
+        /// Plays a network address from position (0..1).
         /// </summary>
         public void PlayUrl(string url, float position)
         {
-            Open(url, 0f);
+            Open(url, position);
         }
 
         /// <summary>
