@@ -120,11 +120,12 @@ namespace Implementation
     internal class Adjust : IAdjust
     {
         public bool Enabled { get; set; }
-        public float Contrast { get; set; }
-        public float Brightness { get; set; }
+        // The engine's neutral picture: no change until the user moves a slider.
+        public float Contrast { get; set; } = 1;
+        public float Brightness { get; set; } = 1;
         public float Hue { get; set; }
-        public float Saturation { get; set; }
-        public float Gamma { get; set; }
+        public float Saturation { get; set; } = 1;
+        public float Gamma { get; set; } = 1;
     }
 
     internal class DiskPlayer : IDiskPlayer, IMediaPlayerEvents
