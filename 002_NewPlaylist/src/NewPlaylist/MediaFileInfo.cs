@@ -5,7 +5,6 @@ using System.Data.SQLite;
 using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
-using System.Globalization;
 using System.IO;
 
 namespace NewPlaylist
@@ -92,16 +91,16 @@ namespace NewPlaylist
                     return;
                 }
 
-                ExecuteNonQuery("UPDATE MediaFilesTable SET [Favorite] = @Favorite WHERE [PIN] = @PIN",
+                ExecuteScalar("UPDATE MediaFilesTable SET [Favorite] = @Favorite WHERE [PIN] = @PIN",
                     new SQLiteParameter("@Favorite", value), new SQLiteParameter("@PIN", _PIN));
                 if (value > 0)
                 {
-                    ExecuteNonQuery("INSERT OR IGNORE INTO PlaylistItemTable(ListID, FilePIN, OrderIndex) VALUES (-1, @PIN, @OrderIndex)",
+                    ExecuteScalar("INSERT OR IGNORE INTO PlaylistItemTable(ListID, FilePIN, OrderIndex) VALUES (-1, @PIN, @OrderIndex)",
                         new SQLiteParameter("@PIN", _PIN), new SQLiteParameter("@OrderIndex", PlaylistManager.PlaylistItemTableMaxIndex));
                 }
                 else
                 {
-                    ExecuteNonQuery("DELETE FROM PlaylistItemTable WHERE [ListID] = -1 AND [FilePIN] = @PIN",
+                    ExecuteScalar("DELETE FROM PlaylistItemTable WHERE [ListID] = -1 AND [FilePIN] = @PIN",
                         new SQLiteParameter("@PIN", _PIN));
                 }
             }
@@ -121,7 +120,7 @@ namespace NewPlaylist
                     return;
                 }
 
-                ExecuteNonQuery("UPDATE MediaFilesTable SET [OrderIndex] = @OrderIndex WHERE [PIN] = @PIN",
+                ExecuteScalar("UPDATE MediaFilesTable SET [OrderIndex] = @OrderIndex WHERE [PIN] = @PIN",
                     new SQLiteParameter("@OrderIndex", value), new SQLiteParameter("@PIN", _PIN));
             }
         }
@@ -134,12 +133,12 @@ namespace NewPlaylist
             _Index = index;
         }
 
-        private static void ExecuteNonQuery(string sql, params SQLiteParameter[] parameters)
+        private static object ExecuteScalar(string sql, params SQLiteParameter[] parameters)
         {
             SQLiteCommand cmd = SQLiteHelper.GetInterface().Connection.CreateCommand();
             cmd.CommandText = sql;
             cmd.Parameters.AddRange(parameters);
-            cmd.ExecuteNonQuery();
+            return cmd.ExecuteScalar();
         }
 
         /// <summary>
@@ -243,9 +242,9 @@ namespace NewPlaylist
         }
 
         /// <summary>
-        /// Writes the row, with the screenshot as its one parameter, and its streams. A PIN that
-        /// is already stored is left as it is. With transaction true it runs in a transaction of
-        /// its own; otherwise inside the caller's.
+        /// Writes the row, with the screenshot, and its streams. A PIN that is already stored is
+        /// left as it is. With transaction true it runs in a transaction of its own; otherwise
+        /// inside the caller's.
         /// </summary>
         public bool Insert(bool transaction)
         {
@@ -259,33 +258,32 @@ namespace NewPlaylist
 
             try
             {
-                string pin = SQLiteHelper.SqliteInsertEscape(_PIN);
-                if (sql.ExecuteScalar(string.Format("SELECT COUNT(*) FROM MediaFilesTable WHERE PIN = '{0}'", pin)) > 0)
+                if (Convert.ToInt32(ExecuteScalar("SELECT COUNT(*) FROM MediaFilesTable WHERE PIN = @PIN", new SQLiteParameter("@PIN", _PIN))) > 0)
                 {
                     success = false;
                 }
                 else
                 {
-                    SQLiteParameter screenshot = new SQLiteParameter("@Screenshot", DbType.Binary);
-                    screenshot.Value = DBNull.Value;
+                    object screenshot = DBNull.Value;
                     if (Screenshot != null)
                     {
                         lock (_ObjectLock)
                         {
                             MemoryStream stream = new MemoryStream();
                             Screenshot.Save(stream, ImageFormat.Jpeg);
-                            screenshot.Value = stream.ToArray();
+                            screenshot = stream.ToArray();
                         }
                     }
 
-                    string cmdText = string.Format(CultureInfo.InvariantCulture,
+                    ID = Convert.ToInt32(ExecuteScalar(
                         "INSERT INTO MediaFilesTable(FilePath, Source, Type, WebUrl, VideoInfoJson, FormatID, Favorite, Screenshot, Title, Album, Artist, PIN, Duration, FileSize, OrderIndex) " +
-                        "VALUES ('{0}', '{1}', {2}, '{3}', '{4}', '{5}', {6}, @Screenshot, '{7}', '{8}', '{9}', '{10}', {11}, {12}, {13})",
-                        SQLiteHelper.SqliteInsertEscape(_Path), SQLiteHelper.SqliteInsertEscape(Source), (int)Type,
-                        SQLiteHelper.SqliteInsertEscape(Url), SQLiteHelper.SqliteInsertEscape(JsonInfo), SQLiteHelper.SqliteInsertEscape(FormatID),
-                        _Favorite, SQLiteHelper.SqliteInsertEscape(Title), SQLiteHelper.SqliteInsertEscape(Album), SQLiteHelper.SqliteInsertEscape(Artist),
-                        pin, Duration, FileSize, _Index);
-                    ID = sql.ExecuteQueryAndGetID(cmdText, screenshot);
+                        "VALUES (@FilePath, @Source, @Type, @WebUrl, @VideoInfoJson, @FormatID, @Favorite, @Screenshot, @Title, @Album, @Artist, @PIN, @Duration, @FileSize, @OrderIndex);" +
+                        "SELECT last_insert_rowid();",
+                        new SQLiteParameter("@FilePath", _Path), new SQLiteParameter("@Source", Source ?? ""), new SQLiteParameter("@Type", (int)Type),
+                        new SQLiteParameter("@WebUrl", Url), new SQLiteParameter("@VideoInfoJson", JsonInfo), new SQLiteParameter("@FormatID", FormatID),
+                        new SQLiteParameter("@Favorite", _Favorite), new SQLiteParameter("@Screenshot", screenshot), new SQLiteParameter("@Title", Title),
+                        new SQLiteParameter("@Album", Album), new SQLiteParameter("@Artist", Artist), new SQLiteParameter("@PIN", _PIN),
+                        new SQLiteParameter("@Duration", Duration), new SQLiteParameter("@FileSize", FileSize), new SQLiteParameter("@OrderIndex", _Index)));
 
                     List<MediaStream> streams = new List<MediaStream>();
                     streams.AddRange(VideoStreams);
@@ -296,15 +294,16 @@ namespace NewPlaylist
                         VideoStream video = stream as VideoStream;
                         AudioStream audio = stream as AudioStream;
                         SubtitleStream subtitle = stream as SubtitleStream;
-                        sql.ExecuteNonQuery(string.Format(CultureInfo.InvariantCulture,
+                        ExecuteScalar(
                             "INSERT INTO StreamTable(FilePIN, StreamID, StreamIndex, Type, Bitrate, Codec, Language, Description, Width, Height, RateDen, RateNum, Channel, Rate, Encoding) " +
-                            "VALUES ('{0}', {1}, {2}, {3}, {4}, '{5}', '{6}', '{7}', {8}, {9}, {10}, {11}, {12}, {13}, '{14}')",
-                            pin, stream.ID, stream.Index, (int)stream.Type, stream.Bitrate,
-                            SQLiteHelper.SqliteInsertEscape(stream.Codec), SQLiteHelper.SqliteInsertEscape(stream.Language), SQLiteHelper.SqliteInsertEscape(stream.Description),
-                            video == null ? 0 : video.Width, video == null ? 0 : video.Height,
-                            video == null ? 0 : video.Frame_rate_den, video == null ? 0 : video.Frame_rate_num,
-                            audio == null ? 0 : audio.Channel, audio == null ? 0 : audio.Rate,
-                            SQLiteHelper.SqliteInsertEscape(subtitle == null ? null : subtitle.Encoding)));
+                            "VALUES (@FilePIN, @StreamID, @StreamIndex, @Type, @Bitrate, @Codec, @Language, @Description, @Width, @Height, @RateDen, @RateNum, @Channel, @Rate, @Encoding)",
+                            new SQLiteParameter("@FilePIN", _PIN), new SQLiteParameter("@StreamID", stream.ID), new SQLiteParameter("@StreamIndex", stream.Index),
+                            new SQLiteParameter("@Type", (int)stream.Type), new SQLiteParameter("@Bitrate", stream.Bitrate), new SQLiteParameter("@Codec", stream.Codec),
+                            new SQLiteParameter("@Language", stream.Language), new SQLiteParameter("@Description", stream.Description),
+                            new SQLiteParameter("@Width", video == null ? 0 : video.Width), new SQLiteParameter("@Height", video == null ? 0 : video.Height),
+                            new SQLiteParameter("@RateDen", video == null ? 0 : video.Frame_rate_den), new SQLiteParameter("@RateNum", video == null ? 0 : video.Frame_rate_num),
+                            new SQLiteParameter("@Channel", audio == null ? 0 : audio.Channel), new SQLiteParameter("@Rate", audio == null ? 0 : audio.Rate),
+                            new SQLiteParameter("@Encoding", subtitle == null ? null : subtitle.Encoding));
                     }
                 }
             }
