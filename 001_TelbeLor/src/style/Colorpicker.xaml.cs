@@ -46,5 +46,17 @@ namespace TelbeLor.style
         {
             superCombo.Background = this.SelectedColor;
         }
+
+        /// <summary>
+        /// Each item carries its colour as its Background; choosing one makes it the SelectedColor.
+        /// </summary>
+        private void superCombo_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var item = superCombo.SelectedItem as ComboBoxItem;
+            if (item != null)
+            {
+                this.SelectedColor = item.Background;
+            }
+        }
     }
 }
