@@ -53,8 +53,9 @@ namespace TelbeLor.style
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
             // An item without ItemSource is left as laid out in XAML, with all grids collapsed and
-            // no handlers attached. AddList is the exception and never needs ItemSource.
-            if (this.ItemSource == null && ItemType != EnumListType.AddList)
+            // no handlers attached. Root and AddList rows never need ItemSource: they show their
+            // own grid.
+            if (this.ItemSource == null && ItemType != EnumListType.AddList && ItemType != EnumListType.Root)
             {
                 return;
             }
