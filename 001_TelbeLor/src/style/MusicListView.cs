@@ -108,6 +108,10 @@ namespace TelbeLor.style
             this.Loaded += MusicListView_Loaded;
             // Drag reordering stays off until Search is called with empty text.
             this.AllowDrop = false;
+            this.PreviewMouseLeftButtonDown += new MouseButtonEventHandler(ListPreviewMouseLeftButtonDown);
+            this.PreviewMouseLeftButtonUp += new MouseButtonEventHandler(ListPreviewMouseLeftButtonUp);
+            this.PreviewMouseMove += new MouseEventHandler(ListPreviewMouseMove);
+            this.Drop += new DragEventHandler(ListDrop);
         }
 
         /// <summary>
@@ -157,7 +161,7 @@ namespace TelbeLor.style
             // Get the current mouse position
             if (e.LeftButton == MouseButtonState.Pressed && Dragging)
             {
-                Point mouseMove = e.GetPosition(null);
+                Point mouseMove = e.GetPosition(this);
                 Vector mouseDif = mouseMove - MousePoint;
                 // Movement must exceed the system drag distance on either axis, so a click with a
                 // little jitter stays a click.
@@ -187,6 +191,7 @@ namespace TelbeLor.style
         private void ListPreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             MousePoint = e.GetPosition(this);
+            Dragging = true;
         }
 
         private UserControl GetListViewItem(int index)
