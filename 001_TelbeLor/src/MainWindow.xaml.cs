@@ -52,7 +52,7 @@ namespace TelbeLor
         private object SycObject = new Object();
 
         private bool NeedChangeToDefaultUI = true;
-        private bool PlaylistInitFinesh;
+        private volatile bool PlaylistInitFinesh;
         private bool PlayMeidaFromList;
 
         public bool LibraryGridVisibility;
