@@ -1431,21 +1431,33 @@ namespace TelbeLor
             MenuItem mitem = (MenuItem)sender;
             if (mitem != null)
             {
+                double scale = 1;
                 switch (mitem.TabIndex)
                 {
-                    //Half Size
+                    //Quarter Size
                     case 0:
+                        scale = 0.25;
                         break;
-                    //Default Size
+                    //Half Size
                     case 1:
+                        scale = 0.5;
                         break;
-                    //Doubles Size
-                    case 2:                      
+                    //Original Size
+                    case 2:
+                        scale = 1;
                         break;
-                    //Full Size
+                    //Double Size
                     case 3:
+                        scale = 2;
                         break;
-                }                
+                }
+                // InitMeidaSize keeps the size it is given as the media's own, so the video's own
+                // size is put back afterwards and the next choice scales from it again.
+                double mediaWidth = mainWin.MediaWidth;
+                double mediaHeight = mainWin.MediaHeight;
+                mainWin.InitMeidaSize((uint)(mediaWidth * scale), (uint)(mediaHeight * scale));
+                mainWin.MediaWidth = mediaWidth;
+                mainWin.MediaHeight = mediaHeight;
             }
         }
 
