@@ -38,8 +38,8 @@ namespace TelbeLor
                 // zero.
                 SubDelay = vlcplayer.m_player.SubDelay / 1000000.0; 
                 // The ValueChanged handlers are already attached, so these assignments write the
-                // value back to the player. The sliders set no Minimum or Maximum, so WPF's
-                // default range of 0–10 coerces the value before it is written back.
+                // value back to the player. The sliders run from -10 to 10, so an earlier or later
+                // delay within that range is written back unchanged.
                 AudioSlider.Value = AudioDelay;
                 SubtitleSlider.Value = SubDelay;
             }
