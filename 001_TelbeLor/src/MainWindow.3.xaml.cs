@@ -65,6 +65,8 @@ namespace TelbeLor
                     progress = progress > 100 ? 100 : progress;
                     this.Dispatcher.BeginInvoke(new Action(delegate
                     {
+                        // The slider runs from 0 to 1.
+                        ControlWin.airplayitplayProgressSlider.Value = progress / 100.0;
                     }), null);
                 }
             }
