@@ -178,6 +178,25 @@ namespace TelbeLor.Tests
         }
 
         [Fact]
+        public void CountOfAListNotLoaded_FollowsABatchAddAndACleanup()
+        {
+            Add(NewFile("one.mp3", MediaFileType.Audio), "Local Audio");
+            Playlist list = List("Local Audio");
+            int shown = list.Count;
+            list.OnCountChange += (s, c) => shown = c;
+            MediaFileInfo gone = NewFile("gone.mp3", MediaFileType.Audio);
+
+            AddBatch(new List<MediaFileInfo> { NewFile("two.mp3", MediaFileType.Audio), gone });
+            Wait(() => shown == 3);
+            File.Delete(gone.Path);
+            WaitFor(done => { pm.OnEndCleanup += s => done(); pm.Cleanup(); });
+
+            Assert.Equal(2, shown);
+            Assert.Equal(2, list.Count);
+            Assert.False(list.Inited);
+        }
+
+        [Fact]
         public void FindMediaFile_ByPath_FromCacheAndFromLibrary()
         {
             MediaFileInfo file = NewFile("Find.mp4", MediaFileType.Video);

@@ -692,7 +692,15 @@ namespace NewPlaylist
                 {
                     playlist.Insert(appendPlaylistItems);
                 }
-
+                // A list not yet inited re-read its count when each file was added to it, before
+                // the rows above existed, so it reads it again now.
+                foreach (Playlist subPlaylist in _Playlists)
+                {
+                    if (!subPlaylist.Inited)
+                    {
+                        subPlaylist.UpdateCount();
+                    }
+                }
             }
         }
 
@@ -759,6 +767,15 @@ namespace NewPlaylist
             sqlHelper.ExecuteNonQuery(String.Format(@"DELETE FROM MediaFilesTable WHERE PIN IN ({0})", removeFileInfoPINs));
             sqlHelper.ExecuteNonQuery(String.Format(@"DELETE FROM PlaylistItemTable WHERE FilePIN IN ({0})", removeFileInfoPINs));
             sqlHelper.Commit();
+            // Remove does nothing for a list not yet inited, so its count is read again from the
+            // database.
+            foreach (Playlist playlist in _Playlists)
+            {
+                if (!playlist.Inited)
+                {
+                    playlist.UpdateCount();
+                }
+            }
 
             if (OnEndCleanup != null)
             {
