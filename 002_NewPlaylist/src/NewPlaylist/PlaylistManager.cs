@@ -694,12 +694,20 @@ namespace NewPlaylist
                 }
                 // A list not yet inited re-read its count when each file was added to it, before
                 // the rows above existed, so it reads it again now.
-                foreach (Playlist subPlaylist in _Playlists)
+                UpdateNotInitedCounts();
+            }
+        }
+
+        /// <summary>
+        /// Only lists not yet inited get their count refreshed from the database.
+        /// </summary>
+        private void UpdateNotInitedCounts()
+        {
+            foreach (Playlist subPlaylist in _Playlists)
+            {
+                if (!subPlaylist.Inited)
                 {
-                    if (!subPlaylist.Inited)
-                    {
-                        subPlaylist.UpdateCount();
-                    }
+                    subPlaylist.UpdateCount();
                 }
             }
         }
@@ -769,13 +777,7 @@ namespace NewPlaylist
             sqlHelper.Commit();
             // Remove does nothing for a list not yet inited, so its count is read again from the
             // database.
-            foreach (Playlist playlist in _Playlists)
-            {
-                if (!playlist.Inited)
-                {
-                    playlist.UpdateCount();
-                }
-            }
+            UpdateNotInitedCounts();
 
             if (OnEndCleanup != null)
             {
@@ -834,15 +836,8 @@ namespace NewPlaylist
                     SQLdb.Commit();
                 }
                 // 2.更新個曲目數
-                foreach (Playlist subPlaylist in _Playlists)
-                {
-                    // Only lists not yet inited get their count refreshed from the database.
-                    // Inited lists were already updated through the Remove calls above.
-                    if (!subPlaylist.Inited)
-                    {
-                        subPlaylist.UpdateCount();
-                    }
-                }
+                // Inited lists were already updated through the Remove calls above.
+                UpdateNotInitedCounts();
             }
             else
             {
