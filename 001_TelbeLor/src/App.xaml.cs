@@ -2,6 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows;
+using TelbeLor.global;
 
 namespace TelbeLor
 {
@@ -12,19 +13,11 @@ namespace TelbeLor
     /// </summary>
     public partial class App : Application
     {
-        [StructLayout(LayoutKind.Sequential)]
-        private struct CopyDataStruct
-        {
-            public IntPtr dwData;
-            public int cbData;
-            public IntPtr lpData;
-        }
-
         [DllImport("user32.dll", CharSet = CharSet.Unicode)]
         private static extern IntPtr FindWindowEx(IntPtr hwndParent, IntPtr hwndChildAfter, string lpszClass, string lpszWindow);
 
         [DllImport("user32.dll")]
-        private static extern IntPtr SendMessage(IntPtr hWnd, int Msg, IntPtr wParam, ref CopyDataStruct lParam);
+        private static extern IntPtr SendMessage(IntPtr hWnd, int Msg, IntPtr wParam, ref Win32.CopyDataStruct lParam);
 
         // Held for the life of the process, so later starts see that a copy is running.
         private static Mutex singleInstanceMutex;
@@ -54,7 +47,7 @@ namespace TelbeLor
         /// </summary>
         private static void SendToRunningCopy(string path)
         {
-            CopyDataStruct cds = new CopyDataStruct();
+            Win32.CopyDataStruct cds = new Win32.CopyDataStruct();
             if (!string.IsNullOrEmpty(path))
             {
                 cds.cbData = path.Length * 2;
