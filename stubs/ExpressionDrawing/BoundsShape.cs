@@ -3,6 +3,7 @@
 // parent gives it), not from its geometry, and builds its geometry within those bounds; Stretch
 // then maps the geometry's own bounds onto the element as for any Shape (default Fill).
 
+using System;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Shapes;
@@ -37,6 +38,15 @@ namespace ExpressionDrawing
         /// Builds the shape's geometry within the given rectangle.
         /// </summary>
         protected abstract Geometry CreateGeometry(Rect bounds);
+
+        /// <summary>
+        /// The point at the given angle (degrees, 0 at the top, clockwise) on the ellipse.
+        /// </summary>
+        protected static Point PointAt(Point center, double radiusX, double radiusY, double angle)
+        {
+            double radians = angle * Math.PI / 180;
+            return new Point(center.X + radiusX * Math.Sin(radians), center.Y - radiusY * Math.Cos(radians));
+        }
 
         protected override Size MeasureOverride(Size constraint)
         {
