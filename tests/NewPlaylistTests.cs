@@ -113,11 +113,17 @@ namespace TelbeLor.Tests
             Assert.True(Stored(file));
         }
 
+        /// <summary>Starts a batch add as the player does and waits until its thread has ended,
+        /// so that no count it still reads meets a closed library: the thread takes the flag set
+        /// here with its execution context, and drops it when it ends.</summary>
         void AddBatch(List<MediaFileInfo> files, UserPlaylist playlist = null)
         {
+            var ended = new ManualResetEventSlim();
+            var started = new AsyncLocal<bool>(c => { if (c.ThreadContextChanged && c.PreviousValue && !c.CurrentValue) ended.Set(); });
+            started.Value = true;
             pm.AddAMediaFiles(files, playlist);
-            Wait(() => files.All(Stored) && (playlist == null || playlist.GetCount() == playlist.MediaFiles.Count));
-            Settle();
+            started.Value = false;
+            Assert.True(ended.Wait(10000), "timed out");
         }
 
         UserPlaylist NewPlaylist(string name)
@@ -187,7 +193,7 @@ namespace TelbeLor.Tests
             MediaFileInfo gone = NewFile("gone.mp3", MediaFileType.Audio);
 
             AddBatch(new List<MediaFileInfo> { NewFile("two.mp3", MediaFileType.Audio), gone });
-            Wait(() => shown == 3);
+            Assert.Equal(3, shown);
             File.Delete(gone.Path);
             WaitFor(done => { pm.OnEndCleanup += s => done(); pm.Cleanup(); });
 
@@ -423,9 +429,7 @@ namespace TelbeLor.Tests
             MediaFileInfo both = NewFile("x.bin", MediaFileType.BOTH);
             MediaFileInfo download = NewFile("y.bin", MediaFileType.YDDownload, "youtube");
             MediaFileInfo iso = NewFile("d.iso", MediaFileType.Video);
-            pm.AddAMediaFiles(new List<MediaFileInfo> { again, both, download, both, iso });
-            Wait(() => Stored(both) && Stored(download));
-            Settle();
+            AddBatch(new List<MediaFileInfo> { again, both, download, both, iso });
 
             Assert.Equal(MediaFileType.Video, both.Type);
             Assert.Equal(1, Sql($"SELECT COUNT(*) FROM MediaFilesTable WHERE PIN = '{known.PIN}'"));
