@@ -118,12 +118,13 @@ namespace TelbeLor.Tests
         /// here with its execution context, and drops it when it ends.</summary>
         void AddBatch(List<MediaFileInfo> files, UserPlaylist playlist = null)
         {
-            var ended = new ManualResetEventSlim();
-            var started = new AsyncLocal<bool>(c => { if (c.ThreadContextChanged && c.PreviousValue && !c.CurrentValue) ended.Set(); });
-            started.Value = true;
-            pm.AddAMediaFiles(files, playlist);
-            started.Value = false;
-            Assert.True(ended.Wait(10000), "timed out");
+            WaitFor(done =>
+            {
+                var started = new AsyncLocal<bool>(c => { if (c.ThreadContextChanged && c.PreviousValue && !c.CurrentValue) done(); });
+                started.Value = true;
+                pm.AddAMediaFiles(files, playlist);
+                started.Value = false;
+            });
         }
 
         UserPlaylist NewPlaylist(string name)
