@@ -365,6 +365,8 @@ namespace NewPlaylist
             catch(Exception ex)
             {
                 Trace.WriteLine(ex.Data);
+                // Create's catch closes the connection, which rolls the tables back.
+                throw;
             }
         }
 
@@ -401,10 +403,28 @@ namespace NewPlaylist
             {
                 Trace.WriteLine(ex.Data);
 
+                if (TX != null)
+                {
+                    TX.Dispose();
+                }
                 TX = null;
                 mut.ReleaseMutex();
                 return false;
             }
+        }
+
+        /// <summary>
+        /// Ends the transaction without keeping its changes, on the thread that called
+        /// BeginTransaction: disposing TX rolls back what is still open.
+        /// </summary>
+        public void Rollback()
+        {
+            if (TX != null)
+            {
+                TX.Dispose();
+            }
+            TX = null;
+            mut.ReleaseMutex();
         }
 
         private SQLiteTransaction TX = null;
@@ -415,7 +435,7 @@ namespace NewPlaylist
             // they are logged and the method returns false.
             if (Transaction)
             {
-                SQLiteCommand cmd = _Connection.CreateCommand();
+                using SQLiteCommand cmd = _Connection.CreateCommand();
                 cmd.Transaction = TX;
                 cmd.CommandText = sql;
                 cmd.ExecuteNonQuery();
@@ -425,7 +445,7 @@ namespace NewPlaylist
             {
                 try
                 {
-                    SQLiteCommand cmd = _Connection.CreateCommand();
+                    using SQLiteCommand cmd = _Connection.CreateCommand();
                     cmd.CommandText = sql;
                     cmd.ExecuteNonQuery();
                     return true;
@@ -447,7 +467,7 @@ namespace NewPlaylist
         {
             if (Transaction)
             {
-                SQLiteCommand cmd = _Connection.CreateCommand();
+                using SQLiteCommand cmd = _Connection.CreateCommand();
                 cmd.Transaction = TX;
                 cmd.CommandText = sql;
                 object res = cmd.ExecuteScalar();
@@ -455,7 +475,7 @@ namespace NewPlaylist
             }
             else
             {
-                SQLiteCommand cmd = _Connection.CreateCommand();
+                using SQLiteCommand cmd = _Connection.CreateCommand();
                 cmd.CommandText = sql;
                 object res = cmd.ExecuteScalar();
                 return Convert.ToInt32(res);
@@ -466,7 +486,7 @@ namespace NewPlaylist
         {
             if (Transaction)
             {
-                SQLiteCommand cmd = _Connection.CreateCommand();
+                using SQLiteCommand cmd = _Connection.CreateCommand();
                 cmd.Transaction = TX;
                 // The appended SELECT makes the scalar result the rowid of the last insert on this
                 // connection. Example: an insert that creates row 42 returns 42. Only one
@@ -481,7 +501,7 @@ namespace NewPlaylist
             }
             else
             {
-                SQLiteCommand cmd = _Connection.CreateCommand();
+                using SQLiteCommand cmd = _Connection.CreateCommand();
                 cmd.CommandText = sql + ";SELECT last_insert_rowid();";
                 if (parameter != null)
                 {

@@ -62,12 +62,12 @@ namespace NewPlaylist
                     {
                         this.Insert(item);
                     }
-                    sql.Commit();
-                    return true;
+                    return sql.Commit();
                 }
                 catch (Exception err)
                 {
                     Trace.WriteLine(err.Data.ToString());
+                    SQLiteHelper.GetInterface().Rollback();
                     return false;
                 }
             }
@@ -157,6 +157,7 @@ namespace NewPlaylist
                 catch (Exception err)
                 {
                     Trace.WriteLine(err.Data.ToString());
+                    SQLiteHelper.GetInterface().Rollback();
                     return false;
                 }
             }
@@ -172,7 +173,7 @@ namespace NewPlaylist
                     // memory and the database no longer agree.
                     MediaFiles[index].Index = orderIndex;
                     string cmdText = string.Format("UPDATE PlaylistItemTable SET [OrderIndex] = {0} WHERE [ListID] = {1} AND [FilePIN] == '{2}'",
-                        orderIndex, ID, SQLiteHelper.SqliteInsertEscape(MediaFiles[index].mediaFile.PIN));
+                        orderIndex, ID, SQLiteHelper.SqliteInsertEscape(MediaFiles[index].PIN));
                     SQLiteHelper sql = SQLiteHelper.GetInterface();
                     sql.ExecuteNonQuery(cmdText);
                 }
