@@ -113,16 +113,19 @@ namespace TelbeLor.Tests
             Assert.True(Stored(file));
         }
 
-        /// <summary>Starts a batch add as the player does and waits until its thread has ended,
-        /// so that no count it still reads meets a closed library: the thread takes the flag set
-        /// here with its execution context, and drops it when it ends.</summary>
-        void AddBatch(List<MediaFileInfo> files, UserPlaylist playlist = null)
+        /// <summary>Starts a batch add as the player does and waits until its thread has ended.</summary>
+        void AddBatch(List<MediaFileInfo> files, UserPlaylist playlist = null) => WaitForThread(() => pm.AddAMediaFiles(files, playlist));
+
+        /// <summary>Makes a call that starts one library thread and waits until that thread has
+        /// ended, so that nothing it still does meets a closed library: the thread takes the flag
+        /// set here with its execution context, and drops it when it ends.</summary>
+        static void WaitForThread(Action start)
         {
             WaitFor(done =>
             {
                 var started = new AsyncLocal<bool>(c => { if (c.ThreadContextChanged && c.PreviousValue && !c.CurrentValue) done(); });
                 started.Value = true;
-                pm.AddAMediaFiles(files, playlist);
+                start();
                 started.Value = false;
             });
         }
@@ -362,6 +365,7 @@ namespace TelbeLor.Tests
             Assert.Equal((1, 2), (start, count));
             Assert.Equal(new[] { false, true, true, false }, list.MediaFiles.Select(i => i.mediaFile != null));
             Assert.Equal("t3", list.MediaFiles[1].mediaFile.Title);
+            Assert.Equal(new[] { "t1", "t2", "t3", "t4" }, list.OrderBy("Title").Select(i => i.mediaFile.Title));
         }
 
         [Fact]
@@ -407,6 +411,50 @@ namespace TelbeLor.Tests
             Reopen();
             Load(List("Local Audio"));
             Assert.Equal(new[] { "1.mp3", "4.mp3", "3.mp3", "2.mp3" }, Paths(List("Local Audio")));
+
+            list = List("Local Audio");
+            list.UpdateIndex(new List<uint> { list.MediaFiles[0].Index }, NewFile("none.mp3", MediaFileType.Audio));
+            Assert.Equal(new[] { "4.mp3", "3.mp3", "2.mp3", "1.mp3" }, Paths(list));
+        }
+
+        [Fact]
+        public void Reordering_ItemsOutsideTheLoadedPage_IsKept()
+        {
+            var files = new List<MediaFileInfo> { NewFile("1.mp4", MediaFileType.Video), NewFile("2.mp4", MediaFileType.Video), NewFile("3.mp4", MediaFileType.Video) };
+            AddBatch(files);
+            foreach (MediaFileInfo file in files) { file.Favorite = 1; pm.UpdateFavorite(file); }
+            string[] lists = { "Favorites Video", "Local Video" };
+            Reopen();
+            foreach (string name in lists)
+            {
+                Load(List(name), 0, 1);
+                WaitForThread(() => List(name).UpdateIndex(new[] { 2 }, 0));
+            }
+
+            Reopen();
+
+            foreach (string name in lists)
+            {
+                Load(List(name));
+                Assert.Equal(new[] { "1.mp4", "3.mp4", "2.mp4" }, Paths(List(name)));
+            }
+        }
+
+        [Fact]
+        public void RemovingAPlaylist_WhenADeleteFails_KeepsItAndTheLibraryWorks()
+        {
+            UserPlaylist list = NewPlaylist("Mix");
+            Sql("CREATE TEMP TRIGGER keep BEFORE DELETE ON PlaylistTable BEGIN SELECT RAISE(ABORT, 'busy'); END");
+            bool ok = true;
+            WaitFor(done => { pm.OnRemove += (s, p, success) => { ok = success; done(); }; pm.Remove(list); });
+            Assert.False(ok);
+            Sql("DROP TRIGGER keep");
+
+            AddBatch(new List<MediaFileInfo> { NewFile("a.mp3", MediaFileType.Audio) }, list);
+
+            Reopen();
+            Assert.Equal(1, List("Mix").Count);
+            Assert.Equal(1, List("Local Audio").Count);
         }
 
         [Fact]

@@ -91,11 +91,16 @@ namespace NewPlaylist
 
         private PlaylistItem FindPlaylistItem(string PIN)
         {
-            foreach(PlaylistItem item in MediaFiles)
+            // Add, Remove and the filter run on different threads; they take the list's lock
+            // while they walk or change it.
+            lock (_MediaFiles)
             {
-                if(String.Compare(item.PIN,PIN) == 0)
+                foreach(PlaylistItem item in MediaFiles)
                 {
-                    return item;
+                    if(String.Compare(item.PIN,PIN) == 0)
+                    {
+                        return item;
+                    }
                 }
             }
 
@@ -118,7 +123,10 @@ namespace NewPlaylist
                     {
                         playlistItem = new PlaylistItem(mediaFile);
                         playlistItem.Index = GetInitOrderIndex(mediaFile);
-                        _MediaFiles.Insert(0, playlistItem);
+                        lock (_MediaFiles)
+                        {
+                            _MediaFiles.Insert(0, playlistItem);
+                        }
 
                         if (OnAdd != null)
                         {
@@ -178,7 +186,10 @@ namespace NewPlaylist
                 PlaylistItem playlistItem = FindPlaylistItem(PIN);
                 if (playlistItem != null)
                 {
-                    _MediaFiles.Remove(playlistItem);
+                    lock (_MediaFiles)
+                    {
+                        _MediaFiles.Remove(playlistItem);
+                    }
 
                     if (OnCountChange != null)
                     {
@@ -206,7 +217,10 @@ namespace NewPlaylist
                         OnRemove(this, mediaFile);
                     }
 
-                    _MediaFiles.Remove(playlistItem);
+                    lock (_MediaFiles)
+                    {
+                        _MediaFiles.Remove(playlistItem);
+                    }
 
                     if (OnCountChange != null)
                     {
@@ -239,9 +253,12 @@ namespace NewPlaylist
 
             if (String.IsNullOrWhiteSpace(filter))
             {
-                foreach(PlaylistItem item in _MediaFiles)
+                lock (_MediaFiles)
                 {
-                    item.Filtered = false;
+                    foreach(PlaylistItem item in _MediaFiles)
+                    {
+                        item.Filtered = false;
+                    }
                 }
             }
             else 
@@ -262,9 +279,12 @@ namespace NewPlaylist
                 }
                 reader.Close();
 
-                foreach (PlaylistItem item in _MediaFiles)
+                lock (_MediaFiles)
                 {
-                    item.Filtered = !hashtable.ContainsKey(item.PIN);
+                    foreach (PlaylistItem item in _MediaFiles)
+                    {
+                        item.Filtered = !hashtable.ContainsKey(item.PIN);
+                    }
                 }
             }
 
@@ -445,7 +465,8 @@ namespace NewPlaylist
                 }
             }
 
-            UpdateIndex(IndexArray, target);
+            // A file that is not in the list gives no target, and the items go to the tail.
+            UpdateIndex(IndexArray, target < MediaFiles.Count ? target : -1);
         }
 
         /// <summary>
@@ -623,6 +644,15 @@ namespace NewPlaylist
             Type type = typeof(MediaFileInfo);
             type.GetProperties(BindingFlags.Public | BindingFlags.Instance);
             playlist = new List<PlaylistItem>(_MediaFiles);
+            // Items outside the loaded pages are read first, as MediaSeek does, so every one has a
+            // file to compare.
+            foreach (PlaylistItem item in playlist)
+            {
+                if (item.mediaFile == null)
+                {
+                    item.mediaFile = PlaylistManager.FindMediaFileByPIN(item.PIN, true);
+                }
+            }
             ListSort(playlist, field, asc);
             return playlist;
         }
@@ -793,6 +823,11 @@ namespace NewPlaylist
             try
             {
                 MediaFiles[index].Index = orderIndex;
+                // An item outside the loaded pages has no file yet; it is read to store the number.
+                if (MediaFiles[index].mediaFile == null)
+                {
+                    MediaFiles[index].mediaFile = PlaylistManager.FindMediaFileByPIN(MediaFiles[index].PIN, true);
+                }
                 MediaFiles[index].mediaFile.Index = orderIndex;
             }
             catch (System.Exception e)
@@ -829,7 +864,7 @@ namespace NewPlaylist
                 MediaFiles[index].Index = orderIndex;
                 // Favourites are the rows with ListID -1. The new order is written straight to the
                 // database for each item.
-                string sqlQuery = string.Format("UPDATE PlaylistItemTable SET [OrderIndex] = {0} WHERE [ListID] = -1 AND [FilePIN] == '{1}'", orderIndex, SQLiteHelper.SqliteInsertEscape(MediaFiles[index].mediaFile.PIN));
+                string sqlQuery = string.Format("UPDATE PlaylistItemTable SET [OrderIndex] = {0} WHERE [ListID] = -1 AND [FilePIN] == '{1}'", orderIndex, SQLiteHelper.SqliteInsertEscape(MediaFiles[index].PIN));
                 SQLiteHelper sqlHelper = SQLiteHelper.GetInterface();
                 sqlHelper.ExecuteNonQuery(sqlQuery);
             }
@@ -857,12 +892,15 @@ namespace NewPlaylist
                 else
                 {
                     // Before Load, the cached count is adjusted locally instead of being read
-                    // again, after the database count has been read once.
+                    // again. The caller has already stored the change, so a first read counts it.
                     if(_Count == -1)
                     {
                         _Count = GetCount();
                     }
-                    _Count++;
+                    else
+                    {
+                        _Count++;
+                    }
 
                     SendCountChange();
                     return null;
@@ -883,9 +921,16 @@ namespace NewPlaylist
             }
             else
             {
-                // Before Load, this decrements the cached count without checking that it was read.
-                // It can still be -1 here.
-                _Count--;
+                // Before Load, the cached count is adjusted as in Add: read once, then counted
+                // down.
+                if (_Count == -1)
+                {
+                    _Count = GetCount();
+                }
+                else
+                {
+                    _Count--;
+                }
                 SendCountChange();
             }
         }
@@ -898,7 +943,14 @@ namespace NewPlaylist
             }
             else
             {
-                _Count--;
+                if (_Count == -1)
+                {
+                    _Count = GetCount();
+                }
+                else
+                {
+                    _Count--;
+                }
                 SendCountChange();
             }
         }

@@ -39,6 +39,7 @@ namespace NewPlaylist
         private IMediaPlayerFactory m_factory;
         private IDiskPlayer m_player;
         private IMedia m_media;
+        private object m_probeLock = new object();
 
         public UserPlaylist ActivePlaylist;
 
@@ -861,19 +862,22 @@ namespace NewPlaylist
 
         /// <summary>
         /// One factory and player are created lazily and then reused for every probe. A new media
-        /// object is made per file and kept in m_media.
+        /// object is made per file and kept in m_media. Add threads probe one file at a time.
         /// </summary>
         private void GetFileInfo(MediaFileInfo mediaFile)
         {
-            if (m_factory == null)
+            lock (m_probeLock)
             {
-                m_factory = new MediaPlayerFactory(null, false, false);
-                m_player = m_factory.CreatePlayer<IDiskPlayer>();
+                if (m_factory == null)
+                {
+                    m_factory = new MediaPlayerFactory(null, false, false);
+                    m_player = m_factory.CreatePlayer<IDiskPlayer>();
+                }
+                m_media = m_factory.CreateMedia<IMediaFromFile>(mediaFile.Path);
+                m_player.Open(m_media);
+                m_media.Parse(false);
+                GetFileInfo(m_media, mediaFile);
             }
-            m_media = m_factory.CreateMedia<IMediaFromFile>(mediaFile.Path);
-            m_player.Open(m_media);
-            m_media.Parse(false);
-            GetFileInfo(m_media, mediaFile);
         }
 
         private void GetFileInfo(IMedia media, MediaFileInfo mediaFile)
@@ -1188,8 +1192,8 @@ namespace NewPlaylist
                 pc.StartInfo.Arguments += String.Format(" -hide_banner -i \"{0}\"", mediaFile.Path);
                 pc.StartInfo.Arguments += " -an -vcodec copy";
 
-                // Both image helpers use the same temporary path, so two probes running at the
-                // same time can overwrite each other's file.
+                // Both image helpers use the same temporary path. The add threads call them inside
+                // the probe lock, so only one of them writes it at a time.
                 string screenshotPath = General.GetConfigPath() + @"screenshot.jpg";
                 pc.StartInfo.Arguments += String.Format(" \"{0}\"", screenshotPath);
 
