@@ -95,7 +95,7 @@ namespace TelbeLor
 
             BcOoacityButton.UpButtonClick += new style.UpDownButton.UpButtonClickEvent(BcOoacityButton_UpButtonClick);
             BcOoacityButton.DownButtonClick += new style.UpDownButton.UpButtonClickEvent(BcOoacityButton_DownButtonClick);
-            TitleGrid.MouseDown += (param0, param1) =>
+            TitleGrid.MouseLeftButtonDown += (param0, param1) =>
             {
                 DragMove();
             };
