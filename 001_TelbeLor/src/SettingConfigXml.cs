@@ -77,7 +77,7 @@ namespace TelbeLor
         private HashSet<string> codepage_932 = new HashSet<string> { "ja-jp" };
 
         // Chinese Simplified
-        private HashSet<string> codepage_936 = new HashSet<string> { "zh-hk", "zh-tw" };
+        private HashSet<string> codepage_936 = new HashSet<string> { "zh-cn", "zh-hk", "zh-tw" };
 
         // Korean
         private HashSet<string> codepage_949 = new HashSet<string> { "ko-kr" };
