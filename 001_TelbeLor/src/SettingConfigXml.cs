@@ -427,7 +427,7 @@ namespace TelbeLor
                         {950, "Microsoft JhengHei"},
                         {949, "Malgun Gothic"},
                         {874, "Leelawadee"},
-                        {936, "Microsoft JhengHei"},
+                        {936, "Microsoft YaHei"},
                         {932, "Meiryo UI"},
                         {1258, "Segoe UI"},
                     };
