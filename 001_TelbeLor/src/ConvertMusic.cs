@@ -130,11 +130,15 @@ namespace TelbeLor
         /// </summary>
         public void StopThread()
         {
-            if(proc != null)
+            // Read once: Start closes and clears proc on its own thread when ffmpeg ends.
+            Process p = proc;
+            if(p != null)
             {
                 // proc is non-null only while Start is running. Killing the process makes
-                // WaitForExit in Start return.
-                proc.Kill();
+                // WaitForExit in Start return. If Start has just closed it, ffmpeg has
+                // already ended and there is nothing to kill.
+                try { p.Kill(); }
+                catch (InvalidOperationException) { }
             }
         }
 	}
