@@ -153,9 +153,8 @@ namespace TelbeLor.style
                             // this category's list are affected.
                             if (temp.cateDefine.Playlist.IndexOf(item.playlistDefine) >= 0)
                             {
-                                // Hidden keeps each row's space, so the list does not shift when
-                                // collapsed.
-                                item.Visibility = Visibility.Hidden;
+                                // Collapsed gives up each row's space, so the category closes up.
+                                item.Visibility = Visibility.Collapsed;
                             }
                         }
                     }
