@@ -1310,9 +1310,9 @@ namespace TelbeLor.style
                 // Rows the existing children fill, rounded up. The ListItemInfo control is not a
                 // tile, so one child is left out of the count while it is present. Example: 13
                 // children including the info control and 4 columns give 12 tiles, so 3 rows;
-                // without it, 13 tiles give 4 rows. Columns must be above zero here or the integer
-                // modulo throws.
-                int lastRow = HasListItemInfoControls ? (((sum % Columns) == 0) ? (sum / Columns) : (sum / Columns + 1)) : (((this.InternalChildren.Count % Columns) == 0) ? (this.InternalChildren.Count / Columns) : (this.InternalChildren.Count / Columns + 1));
+                // without it, 13 tiles give 4 rows. A viewer narrower than one thumb has no
+                // columns, so it has no rows and the integer modulo is skipped.
+                int lastRow = (Columns <= 0) ? 0 : HasListItemInfoControls ? (((sum % Columns) == 0) ? (sum / Columns) : (sum / Columns + 1)) : (((this.InternalChildren.Count % Columns) == 0) ? (this.InternalChildren.Count / Columns) : (this.InternalChildren.Count / Columns + 1));
 
                 // Never plan fewer rows than the viewport shows, so a short list still fills one
                 // screen.
