@@ -59,6 +59,7 @@ namespace TelbeLor.style
         #region UserControl Load
         public void UserControl_Load(object sender, RoutedEventArgs e)
         {
+            this.Loaded -= UserControl_Load;
             SearchBtn.Click += SearchBtn_Click;
             DelBtn.Click += DelBtn_Click;
 
