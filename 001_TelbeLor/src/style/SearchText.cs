@@ -210,7 +210,10 @@ namespace TelbeLor.style
 
         public void LanguageChange()
         {
-            Text = PublicStaticParams.FindSourceValue("Search_Text");
+            if (IsDefault)
+            {
+                Text = PublicStaticParams.FindSourceValue("Search_Text");
+            }
         }
 
     }
