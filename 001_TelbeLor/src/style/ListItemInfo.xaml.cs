@@ -71,7 +71,9 @@ namespace TelbeLor.style
             // Removing the context menu keeps right-click from opening it. The menu is still
             // opened by left click through the ConvertMenu name.
             ConverButton.ContextMenu = null;
+            WhereBrowseImage.MouseDown -= WhereBrowseImage_MouseDown;
             WhereBrowseImage.MouseDown += WhereBrowseImage_MouseDown;
+            VideoConverterButton.Click -= VideoConverterButton_Click;
             VideoConverterButton.Click += VideoConverterButton_Click;
         }
 
