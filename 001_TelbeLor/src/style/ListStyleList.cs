@@ -183,7 +183,7 @@ namespace TelbeLor.style
 			else
 			{
 				ConverProgressBar.Visibility = Visibility.Collapsed;
-				ConverButton.Visibility = Visibility.Visible;
+				ConverButton.Visibility = ((mediaFileInfo.Type != MediaFileType.Video) ? Visibility.Collapsed : Visibility.Visible);
 				ConvertGrid.Visibility = Visibility.Collapsed;
 			}
 		}
