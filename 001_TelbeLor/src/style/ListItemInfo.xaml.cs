@@ -144,7 +144,8 @@ namespace TelbeLor.style
             else
             {
                 ConverProgressBar.Visibility = Visibility.Collapsed;
-                ConverButton.Visibility = Visibility.Visible;
+                ConverButton.Visibility = (mediaFile.Type == MediaFileType.Video) ?
+                    Visibility.Visible : Visibility.Collapsed;
             }
             if (mediaFile.Type == MediaFileType.Video)
             {
