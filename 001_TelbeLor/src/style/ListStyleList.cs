@@ -173,6 +173,7 @@ namespace TelbeLor.style
 			ConvertMusic convertMusic = PublicStaticParams.CheckMeidaFileInfoInConvertMusicList(mediaFileInfo);
 			if (convertMusic != null)
 			{
+				convertMusic.ConvertPosition -= ConvertPositionChange;
 				convertMusic.ConvertPosition += ConvertPositionChange;
 				ConverProgressBar.Visibility = Visibility.Visible;
 				ConverButton.Visibility = Visibility.Collapsed;
