@@ -233,6 +233,7 @@ namespace TelbeLor.style
         /// </summary>
         void MusicListView_Loaded(object sender, RoutedEventArgs e)
         {
+            this.Loaded -= MusicListView_Loaded;
             ParentSViewer = this.Parent as ScrollViewer;
             ParentSViewer.ScrollChanged += ScrollViewer_ScrollChanged;
             ParentSViewer.SizeChanged += ScrollViewer_SizeChanged;
