@@ -472,7 +472,7 @@ namespace TelbeLor.style
                         PlaylistItem item = null;
                         foreach (PlaylistItem playlistItem in ItemSource.MediaFiles)
                         {
-                            if (playlistItem.mediaFile.Equals(mediaFile))
+                            if (playlistItem.mediaFile == mediaFile)
                             {
                                 item = playlistItem;
                                 break;
