@@ -62,6 +62,7 @@ namespace TelbeLor.style
         /// </summary>
         public void StartProgress()
         {
+            dsTimer.Interval = TimeSpan.FromSeconds(0.1);
             dsTimer.IsEnabled = true;
         }
         /// <summary>
