@@ -131,6 +131,7 @@ namespace TelbeLor.style
         /// <param name="e"></param>
         private void Panel_Loaded(object sender, RoutedEventArgs e)
         {
+            this.Loaded -= new RoutedEventHandler(Panel_Loaded);
             // The panel must be the direct Content of a ScrollViewer; otherwise ParentSViewer is
             // null and the next line throws. Paging depends on this viewer's scroll and size
             // events.
