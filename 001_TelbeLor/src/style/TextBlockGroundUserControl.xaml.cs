@@ -23,6 +23,7 @@ namespace TelbeLor.style
         }
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
+            Loaded -= UserControl_Loaded;
             BackRt.Width=0.0;
             dsTimer = new System.Windows.Threading.DispatcherTimer();
             dsTimer.Interval = TimeSpan.FromSeconds(0.1);
