@@ -593,10 +593,16 @@ namespace TelbeLor
                 }
             }
             // The sender calls run on a new thread so that m_sender.Play does not block the UI.
+            // It waits for a stop still running, so that stop never ends the new stream.
             // AirplayingPathList never holds more than this one path. GlobalPlayingFilePath is set
             // only after Play has returned on that thread.
+            Thread stopThread = airSenderStopThread;
             Thread thread = new Thread(new ThreadStart(() =>
             {
+                if (stopThread != null)
+                {
+                    stopThread.Join();
+                }
                 if (AirplayingPathList.Count > 0)
                 {
                     AirplayingPathList.Clear();
@@ -628,11 +634,11 @@ namespace TelbeLor
                 AirplayingPathList.Clear();
                 // Only m_sender.Stop runs off the UI thread. The timer and the path list are reset
                 // first, on the caller's thread.
-                Thread thread = new Thread(new ThreadStart(() =>
+                airSenderStopThread = new Thread(new ThreadStart(() =>
                 {
                     m_sender.Stop();
                 }));
-                thread.Start();
+                airSenderStopThread.Start();
             }
             catch
             { }

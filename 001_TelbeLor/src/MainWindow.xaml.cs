@@ -94,6 +94,7 @@ namespace TelbeLor
         private DispatcherTimer airplayiTimer;
         private Sender m_sender;
         private DispatcherTimer airpSenderTimer;
+        private System.Threading.Thread airSenderStopThread;
         private DispatcherTimer audioSenderTimer;
         private int LastWidth;
         private int LastHeight;
