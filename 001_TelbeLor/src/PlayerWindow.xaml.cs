@@ -2592,9 +2592,9 @@ namespace TelbeLor
             this.Dispatcher.BeginInvoke(new Action(() =>
             {
                 playPopmenu.IsEnabled = false;
-            }));
 
-            ResetComponentsState();
+                ResetComponentsState();
+            }));
         }
 
         /// <summary>
