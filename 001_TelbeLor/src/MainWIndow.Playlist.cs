@@ -160,9 +160,13 @@ namespace TelbeLor
         /// </summary>
         private void InitFontTimer()
         {
-            loadingFontTimer = new System.Windows.Threading.DispatcherTimer();
-            loadingFontTimer.Interval = TimeSpan.FromSeconds(1.0);
-            loadingFontTimer.Tick += new EventHandler(loadingFontTimer_Tick);
+            // Created once and reused, so a second dialog leaves no earlier timer ticking.
+            if (loadingFontTimer == null)
+            {
+                loadingFontTimer = new System.Windows.Threading.DispatcherTimer();
+                loadingFontTimer.Interval = TimeSpan.FromSeconds(1.0);
+                loadingFontTimer.Tick += new EventHandler(loadingFontTimer_Tick);
+            }
             loadingFontTimer.IsEnabled = true;
         }
 
