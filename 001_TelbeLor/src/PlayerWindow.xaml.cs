@@ -562,16 +562,16 @@ namespace TelbeLor
 
                 // A release within 3 pixels of an edge counts as touching it.
                 int offset = 3;
-                double leftScreenX = 0;
+                double leftScreenX = double.MaxValue;
                 double rightScreenX = 0;
                 
-                // rightScreenX sums the widths of all screens. leftScreenX becomes the largest
-                // working-area X, never below 0. The right limit is that sum shifted by
-                // leftScreenX.
+                // rightScreenX sums the widths of all screens. leftScreenX becomes the smallest
+                // working-area X, the left edge of the leftmost screen. The right limit is that
+                // sum shifted by leftScreenX.
                 foreach (Screen var in Screen.AllScreens)
                 {
                     rightScreenX += var.Bounds.Width;
-                    leftScreenX = leftScreenX < var.WorkingArea.X ? var.WorkingArea.X : leftScreenX;
+                    leftScreenX = leftScreenX > var.WorkingArea.X ? var.WorkingArea.X : leftScreenX;
                 }
 
                 rightScreenX += leftScreenX;
