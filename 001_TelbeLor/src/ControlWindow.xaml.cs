@@ -22,7 +22,7 @@ namespace TelbeLor
         /// </summary>
         private const int WM_WINDOWPOSCHANGING = 0x0046;
         private const int WM_MOUSEWHEEL = 0x020A;
-        private const int SWP_NOSIZE = 0x0002;
+        private const int SWP_NOMOVE = 0x0002;
 
         private SettingConfigXml xmlInstance = null;
 
@@ -357,9 +357,9 @@ namespace TelbeLor
                         }
 
                         Win32.WINDOWPOS windowPos = (Win32.WINDOWPOS)Marshal.PtrToStructure(lParam, typeof(Win32.WINDOWPOS));
-                        // Only changes that also carry a size are clamped. Those flagged
-                        // SWP_NOSIZE pass unchanged.
-                        if ((windowPos.flags & SWP_NOSIZE) != 0)
+                        // Only changes that carry a position are clamped. Those flagged
+                        // SWP_NOMOVE pass unchanged.
+                        if ((windowPos.flags & SWP_NOMOVE) != 0)
                         {
                             return IntPtr.Zero;
                         }
