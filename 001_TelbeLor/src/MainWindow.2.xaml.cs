@@ -114,8 +114,8 @@ namespace TelbeLor
 
         /// <summary>
         /// In Normal size style, width and height are capped at GetMaxWidth and GetMaxHeight. Setting
-        /// Width or Height raises this event again, so the handler returns, and the re-raised event
-        /// copies the capped value to the owner.
+        /// Width or Height raises this event again, so the handler returns unless the other side
+        /// changed too, and the re-raised event copies the capped value to the owner.
         /// </summary>
         private void Window_SizeChanged(object sender, SizeChangedEventArgs e)
         {
@@ -127,7 +127,10 @@ namespace TelbeLor
                     if (e.NewSize.Width > MaxWidth)
                     {
                         Width = MaxWidth;
-                        return;
+                        if (!e.HeightChanged)
+                        {
+                            return;
+                        }
                     }
                 }
                 Owner.Width = e.NewSize.Width;
@@ -141,7 +144,10 @@ namespace TelbeLor
                     if (e.NewSize.Height > MaxHeight)
                     {
                         Height = MaxHeight;
-                        return;
+                        if (!e.WidthChanged)
+                        {
+                            return;
+                        }
                     }
                 }
                 Owner.Height = e.NewSize.Height;
