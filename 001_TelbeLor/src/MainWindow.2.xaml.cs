@@ -304,7 +304,8 @@ namespace TelbeLor
 
         /// <summary>
         /// Detects a double click. Every click adds to the count and starts a 600 ms timer that
-        /// resets it to 0 on a thread-pool thread. Example: clicks at 0 ms and 400 ms give a count
+        /// resets it to 0 on a thread-pool thread; the previous click's timer is disposed, so only
+        /// the latest one resets the count. Example: clicks at 0 ms and 400 ms give a count
         /// of 2 and toggle full screen. Clicks at 0 ms and 700 ms do not, because the count was
         /// reset at 600 ms.
         /// </summary>
@@ -312,7 +313,12 @@ namespace TelbeLor
         {
             TitleClickCount++;
 
+            if (TitleClickTimer != null)
+            {
+                TitleClickTimer.Dispose();
+            }
             System.Timers.Timer t = new System.Timers.Timer(600);
+            TitleClickTimer = t;
             t.Interval = 600;
             t.Elapsed += (s, ee) =>
             {

@@ -82,6 +82,7 @@ namespace TelbeLor
         private DispatcherTimer initTimer;
         private DispatcherTimer staticTimer;
         private int TitleClickCount;
+        private System.Timers.Timer TitleClickTimer;
         private Rect BeforeFullScreenWinRect;
 
 
