@@ -233,6 +233,10 @@ namespace TelbeLor
                         opacityTimer.IsEnabled = true;
                     }
 
+                    this.Opacity = 1;
+
+                    ControlWin.Opacity = 1;
+
                     MainGrid.Opacity = 0;
                     AirSenderGrid.Visibility = System.Windows.Visibility.Hidden;
                     VlcAudioGrid.Visibility = System.Windows.Visibility.Hidden;
