@@ -157,9 +157,9 @@ namespace TelbeLor
             }
 
             var curMonitor = System.Windows.Forms.Screen.FromHandle(this.Handle);
-            // Centring uses only the work-area width and height.
-            Left = (curMonitor.WorkingArea.Width - ActualWidth) / 2;
-            Top = (curMonitor.WorkingArea.Height - ActualHeight) / 2;
+            // Centred in the monitor's work area, scaled by DpiX and DpiY like Left and Top.
+            Left = curMonitor.WorkingArea.X * PublicStaticParams.DpiX + (curMonitor.WorkingArea.Width * PublicStaticParams.DpiX - ActualWidth) / 2;
+            Top = curMonitor.WorkingArea.Y * PublicStaticParams.DpiY + (curMonitor.WorkingArea.Height * PublicStaticParams.DpiY - ActualHeight) / 2;
         }
 
         /// <summary>
