@@ -479,7 +479,7 @@ namespace TelbeLor
             {
                 if (GetVlcPlaying() && PublicStaticParams.GlobalPlayingFilePath.Equals(mediaFile.Path))
                 {
-                    FavoriateImage.Style = SelectedMediaFileInfo.Favorite > 0 ? this.FindResource("Playing_Favorite_On") as Style : this.FindResource("Playing_Favorite_Nor") as Style;
+                    FavoriateImage.Style = mediaFile.Favorite > 0 ? this.FindResource("Playing_Favorite_On") as Style : this.FindResource("Playing_Favorite_Nor") as Style;
                 }
 
                 if (playlistManager != null)
