@@ -498,9 +498,12 @@ namespace TelbeLor
                     SelectedMediaFileInfo = MusicGrid.SelectedItem;
                     PublicStaticParams.GlobalPlayingPlayList = SelectedPlaylist;
 
-                    Play(SelectedMediaFileInfo.Path);
+                    if (SelectedMediaFileInfo != null)
+                    {
+                        Play(SelectedMediaFileInfo.Path);
 
-                    PlayMeidaFromList = true;
+                        PlayMeidaFromList = true;
+                    }
                 }
             }));
         }
