@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Security.Cryptography;
@@ -203,6 +204,9 @@ namespace TelbeLor.Tests
             Assert.Equal("2.0.0", read.SkipVersion);
             Assert.Equal("http://example.com/d", read.UpgradeUrl);
             Assert.True(read.Upgrade);
+            int generated = AppDomain.CurrentDomain.GetAssemblies().Count(a => a.IsDynamic);
+            Assert.Equal("2.1.0", UpgradeHelper.GetUpgradeStatus(sysPath).LastVersion);
+            Assert.Equal(generated, AppDomain.CurrentDomain.GetAssemblies().Count(a => a.IsDynamic)); // the serializer is built once per type
 
             var log = new UpgradeLog { Logs = new List<UpgradeItem> { new UpgradeItem { Version = "2.1.0", Descriptions = new[] { "Fixed playback" } } } };
             Assert.True(log.Save(sysPath + "upgradelog.config"));

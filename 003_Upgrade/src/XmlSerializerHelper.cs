@@ -40,7 +40,7 @@ namespace Upgrade
         static XmlSerializer GetSerializer<T>()
         {
             var type = typeof(T);
-            return _cache.GetOrAdd(type, XmlSerializer.FromTypes(new Type[] { type }).FirstOrDefault());
+            return _cache.GetOrAdd(type, t => XmlSerializer.FromTypes(new Type[] { t }).FirstOrDefault());
         }
 
         /// <summary>
