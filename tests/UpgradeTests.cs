@@ -139,11 +139,11 @@ namespace TelbeLor.Tests
             Assert.Null(CheckByUser("http://127.0.0.1:" + TestHttpServer.FreePort() + "/config.xml"));
         }
 
-        List<string> StartAndWaitFor(string configUrl, string lastLog)
+        List<string> StartAndWaitFor(string configUrl, string lastLog, int times = 1)
         {
             var logs = new List<string>();
             var done = new ManualResetEventSlim();
-            LogEventHandle handler = (s, log) => { lock (logs) logs.Add(log); if (log == lastLog) done.Set(); };
+            LogEventHandle handler = (s, log) => { lock (logs) logs.Add(log); if (log == lastLog && --times == 0) done.Set(); };
             helper.Log += handler;
             helper.Start(sysPath, configUrl);
             Assert.True(done.Wait(TimeSpan.FromSeconds(60)));
@@ -189,6 +189,15 @@ namespace TelbeLor.Tests
             Assert.Equal("http://example.com/download", us.UpgradeUrl);
             Assert.Equal("http://example.com/jp/download", us.UpgradeUrl_jp);
             Assert.False(File.Exists(sysPath + "upgrade.exe"));
+        }
+
+        [Fact]
+        public void BackgroundRun_BadVersionChecksAgainInsteadOfEndingTheProgram()
+        {
+            List<string> logs = StartAndWaitFor(ServeConfig("abc", false), "开始自动更新线程", 2);
+
+            Assert.Contains("最新版本 :abc", logs);
+            Assert.Null(UpgradeHelper.GetUpgradeStatus(sysPath));
         }
 
         [Fact]

@@ -419,36 +419,43 @@ namespace Upgrade
                         return;
                     }
 
-                    //获取上一次升级状态
-                    us = GetUpgradeStatus(sysPath);
-                    if (us == null)
+                    try
                     {
-                        OutputLog("没有更新状态 第一次检查更新");
-                        us = new UpgradeStatus();
-                    }
+                        //获取上一次升级状态
+                        us = GetUpgradeStatus(sysPath);
+                        if (us == null)
+                        {
+                            OutputLog("没有更新状态 第一次检查更新");
+                            us = new UpgradeStatus();
+                        }
 
-                    //保存本次升级日期
-                    us.CheckDate = DateTime.Now;
+                        //保存本次升级日期
+                        us.CheckDate = DateTime.Now;
 
-                    //判断现在应用是否需要升级
-                    string currentVersion = GetCurrentApplicationVersion();
-                    OutputLog("当前版本 :" + currentVersion);
-                    OutputLog("最新版本 :" + uc.LatestVersion);
-                    Version current = new Version(currentVersion);
-                    Version newVersion = new Version(uc.LatestVersion);
-                    if (current >= newVersion)
-                    {
-                        OutputLog("当前使用的是最新版本 更新停止");
+                        //判断现在应用是否需要升级
+                        string currentVersion = GetCurrentApplicationVersion();
+                        OutputLog("当前版本 :" + currentVersion);
+                        OutputLog("最新版本 :" + uc.LatestVersion);
+                        Version current = new Version(currentVersion);
+                        Version newVersion = new Version(uc.LatestVersion);
+                        if (current >= newVersion)
+                        {
+                            OutputLog("当前使用的是最新版本 更新停止");
+                            us.Upgrade = false;
+                            us.UpgradeLog = "";
+                            us.UpgradePack = "";
+                            us.AutoUpgrade = false;
+                            SaveUpgradeStatus(sysPath, us);
+                            return;
+                        }
+                        us.LastVersion = uc.LatestVersion;
                         us.Upgrade = false;
-                        us.UpgradeLog = "";
-                        us.UpgradePack = "";
-                        us.AutoUpgrade = false;
                         SaveUpgradeStatus(sysPath, us);
-                        return;
                     }
-                    us.LastVersion = uc.LatestVersion;
-                    us.Upgrade = false;
-                    SaveUpgradeStatus(sysPath, us);
+                    catch
+                    {
+                        continue;
+                    }
 
                     //如果用户选择了停止更新
                     if (StopFlag)
@@ -558,7 +565,14 @@ namespace Upgrade
 
 
                 us.Upgrade = true;
-                SaveUpgradeStatus(sysPath, us);
+                try
+                {
+                    SaveUpgradeStatus(sysPath, us);
+                }
+                catch
+                {
+                    return;
+                }
 
                 OutputLog("更新线程完成");
             });
