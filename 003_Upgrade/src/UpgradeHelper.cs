@@ -212,6 +212,10 @@ namespace Upgrade
                         }
                         catch
                         {
+                            if (CheckUpgrade != null)
+                            {
+                                CheckUpgrade(this, null);
+                            }
                         }
                     }
                 });
