@@ -172,9 +172,9 @@ namespace Upgrade
         {
             try
             {
-                FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read);
+                using FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read);
 
-                MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
+                using MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
                 Byte[] result = md5.ComputeHash(fs);
 
                 string str = System.BitConverter.ToString(result);               
