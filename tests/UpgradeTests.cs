@@ -50,6 +50,14 @@ namespace TelbeLor.Tests
                 if (Routes.TryGetValue(path, out var body))
                 {
                     byte[] bytes = body(hit);
+                    if (bytes == null)
+                    {
+                        // A null body sends the headers and one byte of a longer body, then drops the connection.
+                        ctx.Response.ContentLength64 = 100;
+                        ctx.Response.OutputStream.Write(new byte[1], 0, 1);
+                        ctx.Response.Abort();
+                        continue;
+                    }
                     ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
                 }
                 else ctx.Response.StatusCode = 404;
@@ -128,7 +136,7 @@ namespace TelbeLor.Tests
         }
 
         [Fact]
-        public void CheckByUser_CurrentVersionGivesNoUpdate_AndSilentAddressGivesNull()
+        public void CheckByUser_CurrentVersionGivesNoUpdate_AndSilentOrDroppedAddressGivesNull()
         {
             UpgradeStatus us = CheckByUser(ServeConfig(Current, false));
             Assert.Equal(Current, us.LastVersion);
@@ -137,6 +145,8 @@ namespace TelbeLor.Tests
             Assert.False(us.Upgrade);
 
             Assert.Null(CheckByUser("http://127.0.0.1:" + TestHttpServer.FreePort() + "/config.xml"));
+            server.Routes["cut.xml"] = _ => null;
+            Assert.Null(CheckByUser(server.Root + "cut.xml"));
         }
 
         List<string> StartAndWaitFor(string configUrl, string lastLog, int times = 1)

@@ -152,7 +152,14 @@ namespace Upgrade
                     }
                     //下载默认最新配置
                     StopFlag = false;
-                    UpgradeConfig uc = DownloadUpgradConfig(sysPath, upgradeConfigUrl);
+                    UpgradeConfig uc = null;
+                    try
+                    {
+                        uc = DownloadUpgradConfig(sysPath, upgradeConfigUrl);
+                    }
+                    catch
+                    {
+                    }
                     if (uc == null)
                     {
                         //如果无法从默认配置读取, 最新配置则设置为NULL
