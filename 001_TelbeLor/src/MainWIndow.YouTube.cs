@@ -179,14 +179,14 @@ namespace TelbeLor
                         MergeFile(downloadItem.VideoOutput[0], downloadItem.AudioOutput[0], tmpVideo);
                         Thread.Sleep(100);
 
-                        File.Delete(downloadItem.VideoOutput[0]);
-                        File.Delete(downloadItem.AudioOutput[0]);
-
                         if (!File.Exists(tmpVideo))
                         {
                             PublicStaticParams.ShowMsgDlg(PublicStaticParams.FindSourceValue("Msg_Dlg1_Text"));
                             return;
                         }
+
+                        File.Delete(downloadItem.VideoOutput[0]);
+                        File.Delete(downloadItem.AudioOutput[0]);
 
                         File.Move(tmpVideo, output);
                     }
