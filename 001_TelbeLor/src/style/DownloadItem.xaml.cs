@@ -656,7 +656,10 @@ namespace TelbeLor.style
                         {
                             PublicStaticParams.ShowMsgDlg(PublicStaticParams.FindSourceValue("Msg_Dlg2_Text"));
                             DeleteTempFile();
-                            DownloadThreadFail(DownloadThread);
+                            if (DownloadThreadFail != null)
+                            {
+                                DownloadThreadFail(DownloadThread);
+                            }
                             // Restores the controls hidden when the download started so the user
                             // can retry.
                             Dispatcher.BeginInvoke(new Action(() =>
