@@ -103,7 +103,6 @@ namespace TelbeLor.youtube
                 byte[] databuffer = new byte[1024*10];
                 int readlen = 0;
                 readlen = respStrem.Read(databuffer, 0, 1024 * 10);
-                thisDownloadFile.UseStopFlag=false;
                 thisDownloadFile.DownloadSize = 0;
                 while (readlen > 0)
                 {
@@ -181,6 +180,7 @@ namespace TelbeLor.youtube
         {
             FileName=strFileName;
             URL=url;
+            UseStopFlag=false;
             //使用线程实现
             ParameterizedThreadStart pts = new ParameterizedThreadStart(DeownloadFile);
             myThread = new Thread(pts);
