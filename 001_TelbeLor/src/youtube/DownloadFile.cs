@@ -80,9 +80,10 @@ namespace TelbeLor.youtube
                     thisDownloadFile.DownloadErrorEvent(ParObject, new EventArgs() );
                 return;
             }
-            FileStream fs = new FileStream(thisDownloadFile.FileName, FileMode.Create);
+            FileStream fs = null;
             try
             {
+                fs = new FileStream(thisDownloadFile.FileName, FileMode.Create);
                 HttpWebRequest netrequest = (HttpWebRequest)WebRequest.Create(thisDownloadFile.URL);
                 HttpWebResponse netresponce = (HttpWebResponse)netrequest.GetResponse();
                 if((HttpStatusCode.OK==netresponce.StatusCode))
@@ -126,7 +127,8 @@ namespace TelbeLor.youtube
             }
             catch (Exception)
             {
-                fs.Close();
+                if(null!=fs)
+                    fs.Close();
                 if(null!=thisDownloadFile.DownloadErrorEvent)
                     thisDownloadFile.DownloadErrorEvent(thisDownloadFile, new EventArgs());
             }
