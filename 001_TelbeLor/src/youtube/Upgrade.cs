@@ -175,7 +175,11 @@ namespace TelbeLor.youtube
                 }
                 return true;
             }
-            catch { return false; }
+            catch
+            {
+                this.Upgrading.ReleaseMutex();
+                return false;
+            }
         }
 
 
