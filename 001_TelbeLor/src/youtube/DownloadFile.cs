@@ -92,6 +92,7 @@ namespace TelbeLor.youtube
                 }
                 else
                 {
+                    fs.Close();
                     if(null!=thisDownloadFile.DownloadErrorEvent)
                     {
                         thisDownloadFile.DownloadErrorEvent(ParObject, new EventArgs() );
