@@ -97,7 +97,7 @@ namespace TelbeLor
         /// <summary>
         /// Runs on the UI thread. It removes the download card, frees the slot and starts one
         /// waiting job, builds the final file, then adds it to a "YouTube Music" playlist. Every
-        /// exception is swallowed, so a failure at any step simply stops the remaining steps.
+        /// exception is logged, and a failure at any step simply stops the remaining steps.
         /// </summary>
         private void DownloadThreadFinish(object sender, TelbeLor.youtube.YDThreading yd, TelbeLor.youtube.Parameters param)
         {
@@ -272,8 +272,9 @@ namespace TelbeLor
                         }
                     }
                 }
-                catch
+                catch (System.Exception ex)
                 {
+                    LogHeplerNameSpace.LogHelper.WriteLog(string.Format("Error in function DownloadThreadFinish, {0}", ex.Message));
                 }
             }));
         }
