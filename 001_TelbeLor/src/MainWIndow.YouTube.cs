@@ -401,8 +401,9 @@ namespace TelbeLor
                 mProcess.Start();
                 mProcess.WaitForExit();
             }
-            catch
+            catch (Exception ex)
             {
+                LogHeplerNameSpace.LogHelper.WriteLog(string.Format("Error in function MergeFile, {0}", ex.Message));
                 File.Delete(filepath);
             }
 
