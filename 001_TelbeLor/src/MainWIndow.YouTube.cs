@@ -400,6 +400,7 @@ namespace TelbeLor
                 mProcess.StartInfo.UseShellExecute = false;
                 mProcess.Start();
                 mProcess.WaitForExit();
+                mProcess.Close();
             }
             catch (Exception ex)
             {
@@ -429,6 +430,7 @@ namespace TelbeLor
                 mProcess.StartInfo.UseShellExecute = false;
                 mProcess.Start();
                 mProcess.WaitForExit();
+                mProcess.Close();
             }
             catch (Exception ex)
             {
