@@ -734,9 +734,9 @@ namespace TelbeLor.style
                     if (VideoItemList[VideoItemIndex].Size > 0)
                     {
                         Size = VideoItemList[VideoItemIndex].Size;
-                        // Here the chosen audio size is added whenever an audio item is selected
-                        // and the video size is above zero.
-                        if (AudioItemIndex >= 0 && AudioItemIndex < AudioItemList.Count)
+                        // As on load, the chosen audio size is added only when the video's
+                        // Format contains "DASH VIDEO".
+                        if (VideoItemList[VideoItemIndex].Format.ToUpper().IndexOf("DASH VIDEO") >= 0 && AudioItemIndex >= 0 && AudioItemIndex < AudioItemList.Count)
                         {
                             Size += AudioItemList[AudioItemIndex].Size;
                         }
