@@ -21,11 +21,17 @@ namespace TelbeLor
             DownloadBtn.Click += new RoutedEventHandler(DownloadBtn_Click);
             CloseBtn.Click += new RoutedEventHandler(CloseBtn_Click);
             ReCheckBtn.Click += new RoutedEventHandler(ReCheckBtn_Click);
+            this.Closed += new EventHandler(Window_Closed);
         }
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             CheckForUpdate();
+        }
+        private void Window_Closed(object sender, EventArgs e)
+        {
+            // The helper is shared, so a closed window must leave its event.
+            UpgradeHelper.GetUpgradeHelper().CheckUpgrade -= OnClickUpgrade;
         }
         private void CheckForUpdate()
         {
