@@ -457,7 +457,11 @@ namespace TelbeLor.youtube
                     Extractor(jso, baseItem);
                 }
             }
-            catch { }
+            catch
+            {
+                //提取失败不返回半成品，调用者按无视频信息处理
+                baseItem = null;
+            }
         }
 
         public VideoInfo(string JsonString)
