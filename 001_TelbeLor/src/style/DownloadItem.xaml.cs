@@ -194,8 +194,8 @@ namespace TelbeLor.style
                 {
                     DownloadFile down = new DownloadFile();
                     string NewFile = DownloadParam.OutputPath + @"\" + DateTime.Now.ToFileTime().ToString() + ".png";
-                    down.StartDeownloadFile(NewFile, source.Thumbnail[0]);
                     down.DownloadFinishEvent += new EventHandler(Thumb_DownloadFinishEvent);
+                    down.StartDeownloadFile(NewFile, source.Thumbnail[0]);
                 }
             }
         }
