@@ -943,15 +943,7 @@ namespace NewPlaylist
             }
             else
             {
-                if (_Count == -1)
-                {
-                    _Count = GetCount();
-                }
-                else
-                {
-                    _Count--;
-                }
-                SendCountChange();
+                Remove(mediaFile.PIN);
             }
         }
 

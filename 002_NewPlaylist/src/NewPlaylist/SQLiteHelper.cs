@@ -403,12 +403,7 @@ namespace NewPlaylist
             {
                 Trace.WriteLine(ex.Data);
 
-                if (TX != null)
-                {
-                    TX.Dispose();
-                }
-                TX = null;
-                mut.ReleaseMutex();
+                Rollback();
                 return false;
             }
         }
