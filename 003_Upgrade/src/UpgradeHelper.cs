@@ -155,7 +155,7 @@ namespace Upgrade
                     UpgradeConfig uc = null;
                     try
                     {
-                        uc = DownloadUpgradConfig(sysPath, upgradeConfigUrl);
+                        uc = DownloadUpgradeConfig(sysPath, upgradeConfigUrl);
                     }
                     catch
                     {
@@ -290,7 +290,7 @@ namespace Upgrade
         /// </summary>
         /// <param name="upgradeConfigUrl">升级配置文件ulr</param>
         /// <returns></returns>
-        private UpgradeConfig DownloadUpgradConfig(string sysPath, string upgradeConfigUrl)
+        private UpgradeConfig DownloadUpgradeConfig(string sysPath, string upgradeConfigUrl)
         {
             //下载升级配置
             HttpWebRequest req = WebRequest.Create(upgradeConfigUrl) as HttpWebRequest;
@@ -412,7 +412,7 @@ namespace Upgrade
                     uc = null;
                     try
                     {
-                        uc = DownloadUpgradConfig(sysPath, upgradeConfigUrl);
+                        uc = DownloadUpgradeConfig(sysPath, upgradeConfigUrl);
                     }
                     catch
                     {
