@@ -253,7 +253,6 @@ namespace Upgrade
 
                 //一次下载2k
                 byte[] bytes = new byte[2048];
-                int position = 0;
                 while (true)
                 {
 
@@ -264,7 +263,7 @@ namespace Upgrade
                         return false;
                     }
 
-                    int count = rsps.Read(bytes, position, 2048);
+                    int count = rsps.Read(bytes, 0, 2048);
                     if (count == 0)
                     {
                         break;
