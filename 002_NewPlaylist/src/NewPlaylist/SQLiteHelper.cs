@@ -40,12 +40,12 @@ namespace NewPlaylist
 
         /// <summary>
         /// Each value is the zero-based position of a column in the StreamTable CREATE statement.
-        /// FilePI sits at the position of the FilePIN column. Keep both in the same order.
+        /// Keep both in the same order.
         /// </summary>
         public enum StreamTableFieldIndex : int
         {
             ID = 0,
-            FilePI ,
+            FilePIN ,
             StreamID ,
             StreamIndex ,
             Type ,
