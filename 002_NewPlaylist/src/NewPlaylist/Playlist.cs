@@ -669,7 +669,7 @@ namespace NewPlaylist
         /// moving back. Returns null when curMedia is not in the list or the step leaves its
         /// bounds.
         /// </summary>
-        private MediaFileInfo MediaSeek(MediaFileInfo curMedia, int offest)
+        private MediaFileInfo MediaSeek(MediaFileInfo curMedia, int offset)
         {
             List<PlaylistItem> infoList = _MediaFiles;
             if (playlist != null)
@@ -680,7 +680,7 @@ namespace NewPlaylist
             int index;
             if (curMedia == null)
             {
-                index = offest > 0 ? 0 : infoList.Count - 1;
+                index = offset > 0 ? 0 : infoList.Count - 1;
             }
             else
             {
@@ -690,14 +690,14 @@ namespace NewPlaylist
                     return null;
                 }
                 index = infoList.IndexOf(curItem);
-                if (index < 0 || index + offest >= infoList.Count || index + offest < 0)
+                if (index < 0 || index + offset >= infoList.Count || index + offset < 0)
                 {
                     return null;
                 }
-                index = index + offest;
+                index = index + offset;
             }
 
-            int add = offest > 0 ? 1 : -1;
+            int add = offset > 0 ? 1 : -1;
             while (index >= 0 && index < infoList.Count)
             {
                 if (index >= 0 && !infoList[index].Filtered)
