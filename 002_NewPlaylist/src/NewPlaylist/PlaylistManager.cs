@@ -968,7 +968,7 @@ namespace NewPlaylist
             }
             else
             {
-                GetMuiscConver(mediaFile);
+                GetMusicCover(mediaFile);
             }
 
             // A file with neither video nor audio streams is still typed as Video.
@@ -1177,7 +1177,7 @@ namespace NewPlaylist
         /// An audio file's embedded cover is copied out as the video stream, with no re-encode,
         /// into a shared temporary file. Whatever ffmpeg writes is then loaded as the image.
         /// </summary>
-        public void GetMuiscConver(MediaFileInfo mediaFile)
+        public void GetMusicCover(MediaFileInfo mediaFile)
         {
             try
             {
