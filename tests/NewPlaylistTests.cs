@@ -114,7 +114,7 @@ namespace TelbeLor.Tests
         }
 
         /// <summary>Starts a batch add as the player does and waits until its thread has ended.</summary>
-        void AddBatch(List<MediaFileInfo> files, UserPlaylist playlist = null) => WaitForThread(() => pm.AddAMediaFiles(files, playlist));
+        void AddBatch(List<MediaFileInfo> files, UserPlaylist playlist = null) => WaitForThread(() => pm.AddMediaFiles(files, playlist));
 
         /// <summary>Makes a call that starts one library thread and waits until that thread has
         /// ended, so that nothing it still does meets a closed library: the thread takes the flag

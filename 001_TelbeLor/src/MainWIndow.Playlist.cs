@@ -76,7 +76,7 @@ namespace TelbeLor
             }
 
             // The cast yields null when the selected playlist is not a UserPlaylist.
-            playlistManager.AddAMediaFiles(mediaFileList, SelectedPlaylist as UserPlaylist);
+            playlistManager.AddMediaFiles(mediaFileList, SelectedPlaylist as UserPlaylist);
         }
 
         /// <summary>

@@ -390,7 +390,7 @@ namespace TelbeLor
                         }
                     }
 
-                    playlistManager.AddAMediaFiles(NewFileList, SelectedPlaylist as UserPlaylist);
+                    playlistManager.AddMediaFiles(NewFileList, SelectedPlaylist as UserPlaylist);
                 }
                 catch (Exception ex)
                 {
@@ -713,7 +713,7 @@ namespace TelbeLor
                 }
             }
 
-            playlistManager.AddAMediaFiles(NewFileList, SelectedPlaylist as UserPlaylist);
+            playlistManager.AddMediaFiles(NewFileList, SelectedPlaylist as UserPlaylist);
         }
 
         #endregion

@@ -300,7 +300,7 @@ namespace NewPlaylist
             t.Start();
         }
 
-        public void AddAMediaFiles(List<MediaFileInfo> mediaFiles, UserPlaylist playlist = null)
+        public void AddMediaFiles(List<MediaFileInfo> mediaFiles, UserPlaylist playlist = null)
         {
             Thread t = new Thread(
                 new ThreadStart(
