@@ -641,8 +641,6 @@ namespace NewPlaylist
                 playlist.Reverse();
                 return playlist;
             }
-            Type type = typeof(MediaFileInfo);
-            type.GetProperties(BindingFlags.Public | BindingFlags.Instance);
             playlist = new List<PlaylistItem>(_MediaFiles);
             // Items outside the loaded pages are read first, as MediaSeek does, so every one has a
             // file to compare.
@@ -659,8 +657,7 @@ namespace NewPlaylist
 
         private PlaylistItem GetCurMedia(MediaFileInfo curMedia)
         {
-            var item =  _MediaFiles.Find((item) => { return item.mediaFile == curMedia; });
-            return item;
+            return _MediaFiles.Find((item) => { return item.mediaFile == curMedia; });
         }
 
         /// <summary>
