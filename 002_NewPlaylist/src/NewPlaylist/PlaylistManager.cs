@@ -1055,13 +1055,13 @@ namespace NewPlaylist
 
                         // Group 2 holds text such as "(eng)" or "[0x1]". Only the parenthesised
                         // form is taken, with its first and last characters stripped.
-                        string lang = Convert.ToString(m.Groups[2].Value);
+                        string lang = m.Groups[2].Value;
                         if (lang.Length > 0 && lang[0] == '(')
                         {
                             audioStream.Language = lang.Substring(1, lang.Length - 2);
                         }
 
-                        audioStream.Codec = Convert.ToString(m.Groups[3].Value);
+                        audioStream.Codec = m.Groups[3].Value;
 
                         System.Text.RegularExpressions.Regex regAudioRateex = new System.Text.RegularExpressions.Regex(@"(\d+) Hz,");
 
@@ -1106,12 +1106,12 @@ namespace NewPlaylist
                         {
                             SubtitleStream subStream = new SubtitleStream();
                             subStream.Index = Convert.ToUInt32(m.Groups[1].Value);
-                            string lang = Convert.ToString(m.Groups[2].Value);
+                            string lang = m.Groups[2].Value;
                             if (lang.Length > 0 && lang[0] == '(')
                             {
                                 subStream.Language = lang.Substring(1, lang.Length - 2);
                             }
-                            subStream.Codec = Convert.ToString(m.Groups[3].Value);
+                            subStream.Codec = m.Groups[3].Value;
                             mediaFile.SubtitleStreams.Add(subStream);
                         }
 
@@ -1120,12 +1120,12 @@ namespace NewPlaylist
                         {
                             VideoStream videoStream = new VideoStream();
                             videoStream.Index = Convert.ToUInt32(m.Groups[1].Value);
-                            string lang = Convert.ToString(m.Groups[2].Value);
+                            string lang = m.Groups[2].Value;
                             if (!string.IsNullOrWhiteSpace(lang) && lang[0] == '(')
                             {
                                 videoStream.Language = lang.Substring(1, lang.Length - 2);
                             }
-                            videoStream.Codec = Convert.ToString(m.Groups[3].Value);
+                            videoStream.Codec = m.Groups[3].Value;
 
                             // Width and height are only read when the SAR is exactly 1:1. Other
                             // sample aspect ratios leave them at zero.
