@@ -70,7 +70,7 @@ namespace TelbeLor.Tests
 
         /// <summary>A fresh PlaylistManager over the library file, as a new run of the player
         /// gets: the singleton and its file cache are reset (Init twice would add every list
-        /// again, NEWPLAYLIST S26).</summary>
+        /// again).</summary>
         void Open()
         {
             typeof(PlaylistManager).GetField("_playlistManager", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
