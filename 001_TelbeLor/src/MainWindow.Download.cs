@@ -66,7 +66,7 @@ namespace TelbeLor
                 #endregion
 
                 // Analysis is started with two empty strings.
-                YouTubeAanlyzeFunc("", "");
+                YouTubeAnalyzeFunc("", "");
 
             }
             catch (Exception ex)

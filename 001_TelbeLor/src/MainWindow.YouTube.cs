@@ -63,7 +63,7 @@ namespace TelbeLor
         /// this runs. formatid is ";"-separated with empty pieces dropped, so "137;;140" yields two
         /// formats. Proxy stays empty unless the proxy option is checked.
         /// </summary>
-        private void YouTubeAanlyzeFunc(string vjson = "", string formatid = "")
+        private void YouTubeAnalyzeFunc(string vjson = "", string formatid = "")
         {
             YouTubeAnalysing = true;
 
@@ -235,7 +235,7 @@ namespace TelbeLor
                     mediaFile.Path = output;
                     mediaFile.Url = param.WebpageUrl;
                     mediaFile.JsonInfo = param.VideoInfoJson;
-                    // Formats are re-joined with ";", the separator YouTubeAanlyzeFunc splits on
+                    // Formats are re-joined with ";", the separator YouTubeAnalyzeFunc splits on
                     // when the entry is analysed again.
                     mediaFile.FormatID = string.Join(";", param.Formats.ToArray());
                     mediaFile.Source = source.Extractor;
