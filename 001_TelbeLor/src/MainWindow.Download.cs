@@ -198,7 +198,7 @@ namespace TelbeLor
         /// <summary>
         /// 分析视频完成
         /// </summary>
-        private void AnaylsisThread_AnalysisFinishEvent(object sender, string error)
+        private void AnalysisThread_AnalysisFinishEvent(object sender, string error)
         {
             this.Dispatcher.BeginInvoke(new Action(() =>
             {

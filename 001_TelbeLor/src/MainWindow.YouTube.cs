@@ -86,7 +86,7 @@ namespace TelbeLor
 
             YDThreading ydThread = new YDThreading();
             ydThread.AnalysisEvent += new YDThreading.AnalysisEventHandler(ydThread_AnalysisEvent);
-            ydThread.AnalysisFinishEvent += new YDThreading.AnalysisFinishEventHandle(AnaylsisThread_AnalysisFinishEvent);
+            ydThread.AnalysisFinishEvent += new YDThreading.AnalysisFinishEventHandle(AnalysisThread_AnalysisFinishEvent);
             ydThread.StartAnalysisThread(p);
 
             Statistics.Instance.YouTubeAnalyze();
