@@ -506,7 +506,7 @@ namespace TelbeLor
         /// <summary>
         /// Airplayiti音频播放上一曲
         /// </summary>
-        private void vlcPlayer_AudioPreviousBtnClic(object sender, System.Windows.RoutedEventArgs e)
+        private void vlcPlayer_AudioPreviousBtnClick(object sender, System.Windows.RoutedEventArgs e)
         {
             this.airPlay.SendAudioCmd(DacpCmd.previtem);
         }
