@@ -417,7 +417,7 @@ namespace TelbeLor
                     vlcPlayer.dialogHandler.StartProgressDialog +=
                      new Implementation.Dialogs.StartProgressDialogEventHandle(StartProgressDialog);
                     vlcPlayer.dialogHandler.DestrayProgressDialog +=
-                        new Implementation.Dialogs.DestrayProgressDialogEventHandle(DestrayProgressDialog);
+                        new Implementation.Dialogs.DestrayProgressDialogEventHandle(DestroyProgressDialog);
 
                     if (InitVlc != null)
                         InitVlc();

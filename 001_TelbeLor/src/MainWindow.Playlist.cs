@@ -155,7 +155,7 @@ namespace TelbeLor
 
         /// <summary>
         /// The overlay appears on the first tick, one second after start. Each tick re-shows it and
-        /// disables the stop button and control window until DestrayProgressDialog turns the timer
+        /// disables the stop button and control window until DestroyProgressDialog turns the timer
         /// off.
         /// </summary>
         private void InitFontTimer()
@@ -216,7 +216,7 @@ namespace TelbeLor
             }));
         }
 
-        private void DestrayProgressDialog()
+        private void DestroyProgressDialog()
         {
             this.Dispatcher.BeginInvoke(new System.Action(() =>
             {
