@@ -368,16 +368,16 @@ namespace TelbeLor
         /// <summary>
         /// DACP搜寻服务器后返回值
         /// </summary>
-        private void FindDACPServerName(DacpService serivce)
+        private void FindDACPServerName(DacpService service)
         {
             this.Dispatcher.BeginInvoke(new Action(() =>
             {
-                string hostname = serivce.hostName;
+                string hostname = service.hostName;
                 if (!string.IsNullOrWhiteSpace(hostname))
                 {
                     // The domain is cut off together with the character before it. For example,
                     // "Phone.local." with domain "local." gives "Phone".
-                    int index = hostname.IndexOf(serivce.domain);
+                    int index = hostname.IndexOf(service.domain);
                     if (index >= 0)
                     {
                         hostname = hostname.Substring(0, index - 1);
