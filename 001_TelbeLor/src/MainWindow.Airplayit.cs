@@ -260,8 +260,8 @@ namespace TelbeLor
                     //关闭
                     default:
                         {
-                            var profileWindow = this.Owner as PlayerWindow;
-                            profileWindow.ShowMainWindow();
+                            var parentWindow = this.Owner as PlayerWindow;
+                            parentWindow.ShowMainWindow();
                             break;
                         }
                 }
