@@ -39,7 +39,7 @@ namespace TelbeLor
                 return;
             }
 
-            List<string> cileList = new List<string>();
+            List<string> fileList = new List<string>();
 
             foreach (string path in pathList)
             {
@@ -47,17 +47,17 @@ namespace TelbeLor
                 {
                     // Traversal appends into the same list by ref, so folder contents and loose
                     // files keep drop order.
-                    PublicStaticParams.TraversingMediaDir(path, ref cileList);
+                    PublicStaticParams.TraversingMediaDir(path, ref fileList);
                 }
                 else
                 {
-                    cileList.Add(path);
+                    fileList.Add(path);
                 }
             }
 
             List<MediaFileInfo> mediaFileList = new List<MediaFileInfo>();
 
-            foreach (string file in cileList)
+            foreach (string file in fileList)
             {
                 if (PublicStaticParams.CheckAudioFile(file))
                 {
