@@ -621,10 +621,10 @@ namespace TelbeLor
 
             foreach (UIElement e in DownloadPanel.Children)
             {
-                var WIN = e as DownloadItem;
-                if ((WIN != null) && (WIN.ItemSource != null))
+                var downloadItem = e as DownloadItem;
+                if ((downloadItem != null) && (downloadItem.ItemSource != null))
                 {
-                    var itemsource = WIN.ItemSource as BaseItem;
+                    var itemsource = downloadItem.ItemSource as BaseItem;
                     if ((itemsource != null) && url.Equals(itemsource.Webpage))
                     {
                         result = 0;

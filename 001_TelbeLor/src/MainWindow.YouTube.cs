@@ -332,8 +332,8 @@ namespace TelbeLor
 
             foreach (UIElement e in DownloadPanel.Children)
             {
-                var WIN = e as DownloadItem;
-                if ((WIN != null) && WIN == downloadItem)
+                var item = e as DownloadItem;
+                if ((item != null) && item == downloadItem)
                 {
                     DownloadPanel.Children.Remove(e);
                     break;
