@@ -541,15 +541,15 @@ namespace TelbeLor
                     
                     foreach (UIElement child in playlistView.Children)
                     {
-                        ViewItem sender = child as ViewItem;
-                        if ((sender != null) && ((sender.ItemSource as Playlist) == desPlaylist) && (SelectedPlaylist != desPlaylist))
+                        ViewItem viewItem = child as ViewItem;
+                        if ((viewItem != null) && ((viewItem.ItemSource as Playlist) == desPlaylist) && (SelectedPlaylist != desPlaylist))
                         {
                             // The badge counter is bumped and the "new" marker shown only for
                             // lists not on screen. NumberText must parse as an integer.
-                            int count = Convert.ToInt32(sender.NumberText.Text) + 1;
-                            sender.NumberText.Text = count.ToString();
-                            sender.NewInfoGrid.Visibility = System.Windows.Visibility.Visible;
-                            sender.CountGrid.Visibility = Visibility.Collapsed;
+                            int count = Convert.ToInt32(viewItem.NumberText.Text) + 1;
+                            viewItem.NumberText.Text = count.ToString();
+                            viewItem.NewInfoGrid.Visibility = System.Windows.Visibility.Visible;
+                            viewItem.CountGrid.Visibility = Visibility.Collapsed;
                         }
                     }
                 }

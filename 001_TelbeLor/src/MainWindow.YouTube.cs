@@ -258,16 +258,16 @@ namespace TelbeLor
 
                     foreach (UIElement child in playlistView.Children)
                     {
-                        ViewItem sender1 = child as ViewItem;
+                        ViewItem viewItem = child as ViewItem;
                         // Only the target list's badge is bumped, once, and only when that list is
                         // not the one on screen. NumberText must parse as an integer or
                         // Convert.ToInt32 throws.
-                        if ((sender1 != null) && ((sender1.ItemSource as Playlist) == desPlaylist) && (SelectedPlaylist != (desPlaylist as Playlist)))
+                        if ((viewItem != null) && ((viewItem.ItemSource as Playlist) == desPlaylist) && (SelectedPlaylist != (desPlaylist as Playlist)))
                         {
-                            int count = Convert.ToInt32(sender1.NumberText.Text) + 1;
-                            sender1.NumberText.Text = count.ToString();
-                            sender1.NewInfoGrid.Visibility = Visibility.Visible;
-                            sender1.CountGrid.Visibility = Visibility.Collapsed;
+                            int count = Convert.ToInt32(viewItem.NumberText.Text) + 1;
+                            viewItem.NumberText.Text = count.ToString();
+                            viewItem.NewInfoGrid.Visibility = Visibility.Visible;
+                            viewItem.CountGrid.Visibility = Visibility.Collapsed;
                             break;
                         }
                     }
