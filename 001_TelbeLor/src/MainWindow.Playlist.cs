@@ -542,7 +542,7 @@ namespace TelbeLor
                     foreach (UIElement child in playlistView.Children)
                     {
                         ViewItem viewItem = child as ViewItem;
-                        if ((viewItem != null) && ((viewItem.ItemSource as Playlist) == desPlaylist) && (SelectedPlaylist != desPlaylist))
+                        if ((viewItem != null) && (viewItem.ItemSource == desPlaylist) && (SelectedPlaylist != desPlaylist))
                         {
                             // The badge counter is bumped and the "new" marker shown only for
                             // lists not on screen. NumberText must parse as an integer.

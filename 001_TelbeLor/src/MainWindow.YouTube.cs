@@ -262,7 +262,7 @@ namespace TelbeLor
                         // Only the target list's badge is bumped, once, and only when that list is
                         // not the one on screen. NumberText must parse as an integer or
                         // Convert.ToInt32 throws.
-                        if ((viewItem != null) && ((viewItem.ItemSource as Playlist) == desPlaylist) && (SelectedPlaylist != (desPlaylist as Playlist)))
+                        if ((viewItem != null) && (viewItem.ItemSource == desPlaylist) && (SelectedPlaylist != desPlaylist))
                         {
                             int count = Convert.ToInt32(viewItem.NumberText.Text) + 1;
                             viewItem.NumberText.Text = count.ToString();
