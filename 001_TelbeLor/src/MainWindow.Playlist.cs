@@ -131,8 +131,8 @@ namespace TelbeLor
                 System.Windows.Forms.Screen _thisScreen = System.Windows.Forms.Screen.FromHandle(new System.Windows.Interop.WindowInteropHelper(this).Handle);
                 this.Left = (_thisScreen.Bounds.Left * PublicStaticParams.DpiX);
                 this.Top = (_thisScreen.Bounds.Top * PublicStaticParams.DpiY);
-                this.Width = (double)(_thisScreen.Bounds.Width * PublicStaticParams.DpiX);
-                this.Height = (double)(_thisScreen.Bounds.Height * PublicStaticParams.DpiY);
+                this.Width = (_thisScreen.Bounds.Width * PublicStaticParams.DpiX);
+                this.Height = (_thisScreen.Bounds.Height * PublicStaticParams.DpiY);
             }
         }
 
