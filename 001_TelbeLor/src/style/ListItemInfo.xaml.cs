@@ -19,7 +19,7 @@ namespace TelbeLor.style
         /// <summary>
         /// The registered name matches the CLR property name, which bindings and XAML rely on.
         /// </summary>
-        public static readonly DependencyProperty MediaFileInfoProperty = DependencyProperty.Register("mediaFileInfo", typeof(MediaFileInfo), typeof(ListItemInfo), new FrameworkPropertyMetadata(OnMediaFileInfoeChange));
+        public static readonly DependencyProperty MediaFileInfoProperty = DependencyProperty.Register("mediaFileInfo", typeof(MediaFileInfo), typeof(ListItemInfo), new FrameworkPropertyMetadata(OnMediaFileInfoChange));
         public MediaFileInfo mediaFileInfo
         {
             get
@@ -77,15 +77,15 @@ namespace TelbeLor.style
             VideoConverterButton.Click += VideoConverterButton_Click;
         }
 
-        private static void OnMediaFileInfoeChange(DependencyObject sender, DependencyPropertyChangedEventArgs e)
+        private static void OnMediaFileInfoChange(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             if (sender != null && sender is ListItemInfo)
             {
                 ListItemInfo infoEl = sender as ListItemInfo;
-                infoEl.MediaFileInfoeChange(e);
+                infoEl.MediaFileInfoChange(e);
             }
         }
-        protected virtual void MediaFileInfoeChange(DependencyPropertyChangedEventArgs e)
+        protected virtual void MediaFileInfoChange(DependencyPropertyChangedEventArgs e)
         {
             if (e.NewValue != null && e.NewValue is MediaFileInfo)
             {

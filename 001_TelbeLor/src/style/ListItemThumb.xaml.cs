@@ -14,7 +14,7 @@ namespace TelbeLor.style
     /// </summary>
     public partial class ListItemThumb : UserControl
     {
-        public static readonly DependencyProperty MediaFileInfoProperty = DependencyProperty.Register("mediaFileInfo", typeof(MediaFileInfo), typeof(ListItemThumb), new FrameworkPropertyMetadata(OnMediaFileInfoeChange));
+        public static readonly DependencyProperty MediaFileInfoProperty = DependencyProperty.Register("mediaFileInfo", typeof(MediaFileInfo), typeof(ListItemThumb), new FrameworkPropertyMetadata(OnMediaFileInfoChange));
 
         public MediaFileInfo mediaFileInfo
         {
@@ -34,7 +34,7 @@ namespace TelbeLor.style
         public delegate void ItemFavoriteClickEvent(MediaFileInfo mediaFile);
         public ItemFavoriteClickEvent ItemFavoriteClick;
 
-        private static void OnMediaFileInfoeChange(DependencyObject sender, DependencyPropertyChangedEventArgs e)
+        private static void OnMediaFileInfoChange(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             if (sender != null && sender is ListItemThumb)
             {

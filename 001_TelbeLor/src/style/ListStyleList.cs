@@ -19,7 +19,7 @@ namespace TelbeLor.style
 
 		public delegate void ConvertToMusicFinishEvent(MediaFileInfo media, string outputPath, string source);
 
-		public static readonly DependencyProperty MediaFileInfoProperty = DependencyProperty.Register("mediaFileInfo", typeof(MediaFileInfo), typeof(ListStyleList), new FrameworkPropertyMetadata(OnMediaFileInfoeChange));
+		public static readonly DependencyProperty MediaFileInfoProperty = DependencyProperty.Register("mediaFileInfo", typeof(MediaFileInfo), typeof(ListStyleList), new FrameworkPropertyMetadata(OnMediaFileInfoChange));
 
 		public static readonly DependencyProperty PlayingoProperty = DependencyProperty.Register("mediaFilePlaying", typeof(bool), typeof(ListStyleList), new FrameworkPropertyMetadata(OnPlayingStateChange));
 
@@ -95,7 +95,7 @@ namespace TelbeLor.style
 		/// A null new value makes InitInfo return early, so the row keeps showing the previous
 		/// file.
 		/// </summary>
-		private static void OnMediaFileInfoeChange(DependencyObject sender, DependencyPropertyChangedEventArgs e)
+		private static void OnMediaFileInfoChange(DependencyObject sender, DependencyPropertyChangedEventArgs e)
 		{
 			if (sender != null && sender is ListStyleList)
 			{
@@ -124,7 +124,7 @@ namespace TelbeLor.style
 				ShotImage.Source = ((mediaFile.Type == MediaFileType.Video) ? new BitmapImage(new Uri("../res/videoshot.png", UriKind.RelativeOrAbsolute)) : new BitmapImage(new Uri("../res/musicshot.png", UriKind.RelativeOrAbsolute)));
 			}
 			IconImage.Source = ((mediaFile.Type == MediaFileType.Video) ? new BitmapImage(new Uri("../res/movies-light.png", UriKind.RelativeOrAbsolute)) : new BitmapImage(new Uri("../res/music-light.png", UriKind.RelativeOrAbsolute)));
-			// When reached from OnMediaFileInfoeChange, the property already holds the new value,
+			// When reached from OnMediaFileInfoChange, the property already holds the new value,
 			// so mediaFileInfo and mediaFile are the same object here.
 			FavoriteImage.Style = ((mediaFileInfo.Favorite > 0) ? ((Style)FindResource("Favorite_On")) : ((Style)FindResource("Favorite_Nor")));
 			TitleLabel.Text = Path.GetFileNameWithoutExtension(mediaFile.Path);

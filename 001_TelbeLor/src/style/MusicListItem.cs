@@ -13,7 +13,7 @@ namespace TelbeLor.style
 	{
 		public delegate void ItemFavoriteClickEvent(MediaFileInfo mediaFile);
 
-		public static readonly DependencyProperty MediaFileInfoProperty = DependencyProperty.Register("mediaFileInfo", typeof(MediaFileInfo), typeof(MusicListItem), new FrameworkPropertyMetadata(OnMediaFileInfoeChange));
+		public static readonly DependencyProperty MediaFileInfoProperty = DependencyProperty.Register("mediaFileInfo", typeof(MediaFileInfo), typeof(MusicListItem), new FrameworkPropertyMetadata(OnMediaFileInfoChange));
 
 		public ItemFavoriteClickEvent ItemFavoriteClick;
 
@@ -29,7 +29,7 @@ namespace TelbeLor.style
 			}
 		}
 
-		private static void OnMediaFileInfoeChange(DependencyObject sender, DependencyPropertyChangedEventArgs e)
+		private static void OnMediaFileInfoChange(DependencyObject sender, DependencyPropertyChangedEventArgs e)
 		{
 			if (sender != null && sender is MusicListItem)
 			{
