@@ -208,10 +208,10 @@ namespace TelbeLor.style
                 switch (menuItem.TabIndex)
                 {
                     case 0:
-                        ConverVideoToMusic("mp3");
+                        ConvertVideoToMusic("mp3");
                         break;
                     case 1:
-                        ConverVideoToMusic("aac");
+                        ConvertVideoToMusic("aac");
                         break;
                     case 2:
                         if (PublicStaticParams.ConverterHasInstalled)
@@ -279,7 +279,7 @@ namespace TelbeLor.style
         /// 视频转换音频
         /// </summary>
         /// <param name="type"></param>
-        private void ConverVideoToMusic(string type)
+        private void ConvertVideoToMusic(string type)
         {
             if (mediaFileInfo == null)
                 return;

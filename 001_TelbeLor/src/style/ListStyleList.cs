@@ -244,10 +244,10 @@ namespace TelbeLor.style
 				switch (menuItem.TabIndex)
 				{
 				case 0:
-					ConverVideoToMusic("mp3");
+					ConvertVideoToMusic("mp3");
 					break;
 				case 1:
-					ConverVideoToMusic("aac");
+					ConvertVideoToMusic("aac");
 					break;
 				case 2:
 					// An installed converter always wins. Otherwise the page chosen depends first
@@ -315,7 +315,7 @@ namespace TelbeLor.style
 			}
 		}
 
-		private void ConverVideoToMusic(string type)
+		private void ConvertVideoToMusic(string type)
 		{
 			if (mediaFileInfo != null)
 			{
