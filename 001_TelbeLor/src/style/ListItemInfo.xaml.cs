@@ -290,14 +290,14 @@ namespace TelbeLor.style
                                                                 name,
                                                                 type);
 
-            string aduioInput = mediaFileInfo.Path;
+            string audioInput = mediaFileInfo.Path;
             string source = mediaFileInfo.Source;
 
             // Path, output and source are copied to locals first, so the worker thread never reads
             // the dependency property.
             System.Threading.Thread thread = new System.Threading.Thread(() =>
                 {
-                    ConvertThread(aduioInput, audioOutput, source, type);
+                    ConvertThread(audioInput, audioOutput, source, type);
                 }
                 );
             thread.Start();
@@ -321,13 +321,13 @@ namespace TelbeLor.style
         /// Runs on a worker thread. Start blocks until the conversion ends, and the converter stays
         /// in the shared list for that time so other items can attach to it.
         /// </summary>
-        void ConvertThread(string aduioInput, string audioOutput, string source, string type)
+        void ConvertThread(string audioInput, string audioOutput, string source, string type)
         {
             ConvertMusic convertMusic = new ConvertMusic();
             convertMusic.ConvertPosition += ConvertPositionChange;
             convertMusic.UserData = this;
             PublicStaticParams.AddToConvertMusicList(convertMusic);
-            convertMusic.Start(aduioInput, audioOutput, type);
+            convertMusic.Start(audioInput, audioOutput, type);
             PublicStaticParams.RemoveFromConvertMusicList(convertMusic);
             // The finish event is raised on the UI thread, and mediaFileInfo is read there.
             this.Dispatcher.BeginInvoke((Action)delegate()

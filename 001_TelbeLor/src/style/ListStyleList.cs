@@ -325,11 +325,11 @@ namespace TelbeLor.style
 				string audioOutput = SettingConfigXml.GetInstance().ConvertAudioPath + "\\" + fileNameWithoutExtension + "." + type;
 				// These values are copied here because dependency properties can only be read on
 				// the UI thread, not inside the worker.
-				string aduioInput = mediaFileInfo.Path;
+				string audioInput = mediaFileInfo.Path;
 				string source = mediaFileInfo.Source;
 				Thread thread = new Thread((ThreadStart)delegate
 				{
-					ConvertThread(aduioInput, audioOutput, source, type);
+					ConvertThread(audioInput, audioOutput, source, type);
 				});
 				thread.Start();
 			}
@@ -339,7 +339,7 @@ namespace TelbeLor.style
 		/// Runs on a worker thread. Start blocks until the conversion ends, and then the entry
 		/// leaves the shared list.
 		/// </summary>
-		private void ConvertThread(string aduioInput, string audioOutput, string source, string type)
+		private void ConvertThread(string audioInput, string audioOutput, string source, string type)
 		{
 			ConvertMusic convertMusic = new ConvertMusic();
 			convertMusic.ConvertPosition += ConvertPositionChange;
@@ -348,7 +348,7 @@ namespace TelbeLor.style
 			// it.
 			PublicStaticParams.AddToConvertMusicList(convertMusic);
 			ConvertThreadRunning = true;
-			convertMusic.Start(aduioInput, audioOutput, type);
+			convertMusic.Start(audioInput, audioOutput, type);
 			PublicStaticParams.RemoveFromConvertMusicList(convertMusic);
 			// The finish event is raised on the UI thread. mediaFileInfo is read at that point,
 			// while the output path and source are the values captured at start.
