@@ -21,7 +21,7 @@ namespace TelbeLor.style
 
 		public static readonly DependencyProperty MediaFileInfoProperty = DependencyProperty.Register("mediaFileInfo", typeof(MediaFileInfo), typeof(ListStyleList), new FrameworkPropertyMetadata(OnMediaFileInfoChange));
 
-		public static readonly DependencyProperty PlayingoProperty = DependencyProperty.Register("mediaFilePlaying", typeof(bool), typeof(ListStyleList), new FrameworkPropertyMetadata(OnPlayingStateChange));
+		public static readonly DependencyProperty PlayingProperty = DependencyProperty.Register("mediaFilePlaying", typeof(bool), typeof(ListStyleList), new FrameworkPropertyMetadata(OnPlayingStateChange));
 
 		public MediaFileInfo mediaFileInfo
 		{
@@ -39,11 +39,11 @@ namespace TelbeLor.style
 		{
 			get
 			{
-				return (bool)GetValue(PlayingoProperty);
+				return (bool)GetValue(PlayingProperty);
 			}
 			set
 			{
-				SetValue(PlayingoProperty, value);
+				SetValue(PlayingProperty, value);
 			}
 		}
 
