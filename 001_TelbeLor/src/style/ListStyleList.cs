@@ -142,20 +142,20 @@ namespace TelbeLor.style
 			infoGrid.RowDefinitions[2].Height = ((AirplaySupportGrid.Visibility == Visibility.Collapsed) ? new GridLength(10.0) : GridLength.Auto);
 			if (mediaFile.Type == MediaFileType.Video)
 			{
-				string text = "N/A";
-				string text2 = "N/A";
+				string dimension = "N/A";
+				string codec = "N/A";
 				if (mediaFile.VideoStreams != null && mediaFile.VideoStreams.Count > 0)
 				{
 					if (mediaFile.VideoStreams[0].Width > 0 && mediaFile.VideoStreams[0].Height > 0)
 					{
-						text = $"{mediaFile.VideoStreams[0].Width}×{mediaFileInfo.VideoStreams[0].Height}";
+						dimension = $"{mediaFile.VideoStreams[0].Width}×{mediaFileInfo.VideoStreams[0].Height}";
 					}
-					text2 = mediaFileInfo.VideoStreams[0].Codec.ToUpper();
+					codec = mediaFileInfo.VideoStreams[0].Codec.ToUpper();
 				}
 				// The first 8 characters of TimeSpan.ToString give hh:mm:ss. For example,
 				// 3,723,456 ms gives "01:02:03.4560000" and shows "01:02:03". The resolution is
 				// left out when it is N/A.
-				InfoLabel.Text = ((text.Equals("N/A")) ? $"{text2}, {TimeSpan.FromMilliseconds(mediaFile.Duration).ToString().Substring(0, 8)}" : $"{text2}, {text}, {TimeSpan.FromMilliseconds(mediaFile.Duration).ToString().Substring(0, 8)}");
+				InfoLabel.Text = ((dimension.Equals("N/A")) ? $"{codec}, {TimeSpan.FromMilliseconds(mediaFile.Duration).ToString().Substring(0, 8)}" : $"{codec}, {dimension}, {TimeSpan.FromMilliseconds(mediaFile.Duration).ToString().Substring(0, 8)}");
 			}
 			else if (mediaFile.AudioStreams != null && mediaFile.AudioStreams.Count > 0)
 			{
