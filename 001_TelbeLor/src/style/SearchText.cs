@@ -22,9 +22,9 @@ namespace TelbeLor.style
         #endregion
 
         #region SearchEvent
-        public delegate void SearchEventHanlder(string search);
+        public delegate void SearchEventHandler(string search);
 
-        public SearchEventHanlder SearchEvent;
+        public SearchEventHandler SearchEvent;
         #endregion
 
         private DispatcherTimer timer;
