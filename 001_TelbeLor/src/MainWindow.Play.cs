@@ -143,7 +143,7 @@ namespace TelbeLor
                                 this.AnalyzeBtn_Click(null, null);
                             }
 
-                            this.playlistView.SetYoubeSelectedItem();
+                            this.playlistView.SetYouTubeSelectedItem();
 
                             #endregion
                         }

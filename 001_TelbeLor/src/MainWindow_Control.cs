@@ -598,7 +598,7 @@ namespace TelbeLor
                 PublicStaticParams.IsFirstTimeLibraryClick = false;
             }
 
-            playlistView.SetYoubeSelectedItem();
+            playlistView.SetYouTubeSelectedItem();
 
             LibraryTab_Click(null, null);
         }

@@ -581,7 +581,7 @@ namespace TelbeLor.style
         }
 
         //设置YouTube列表为当前列表
-        public void SetYoubeSelectedItem()
+        public void SetYouTubeSelectedItem()
         {
             foreach (var element in Children)
             {

@@ -20,7 +20,7 @@ namespace TelbeLor.style
     }
 
     /// <summary>
-    /// A category root row. SetYoubeSelectedItem also uses Name as a manager lookup key.
+    /// A category root row. SetYouTubeSelectedItem also uses Name as a manager lookup key.
     /// </summary>
     public class CategoryDefine
     {
