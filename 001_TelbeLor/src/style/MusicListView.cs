@@ -705,8 +705,8 @@ namespace TelbeLor.style
         /// shift点击列表进行多选（只选择第一个点击和点击的项）
         /// 并且，不能和第一次选择的项相同。
         /// </summary>
-        /// <param name="currentMeida"></param>
-        private void ShiftMultiSelectChildren(MediaFileInfo currentMeida)
+        /// <param name="currentMedia"></param>
+        private void ShiftMultiSelectChildren(MediaFileInfo currentMedia)
         {
             int start = -1;
             int end = -1;
@@ -720,7 +720,7 @@ namespace TelbeLor.style
                 int i = 0;
                 foreach (PlaylistItem item in LocalAudioPlaylistItemlist)
                 {
-                    if (item.mediaFile == currentMeida)
+                    if (item.mediaFile == currentMedia)
                     {
                         end = i;
                         break;
@@ -763,7 +763,7 @@ namespace TelbeLor.style
                 i = 0;
                 foreach (PlaylistItem item in LocalAudioPlaylistItemlist)
                 {
-                    if (item.mediaFile == currentMeida)
+                    if (item.mediaFile == currentMedia)
                     {
                         currentChild = i;
                         break;

@@ -817,7 +817,7 @@ namespace TelbeLor.style
             }
         }
         // 利用辅助键Shift的不重复时的选择
-        private void ShiftMultiSelectChildren(MediaFileInfo currentMeida)
+        private void ShiftMultiSelectChildren(MediaFileInfo currentMedia)
         {
             // With nothing selected, the range runs from position 0 to the clicked file. If the
             // file is not in MediaFiles, end stays -1 and the selection ends up empty.
@@ -828,7 +828,7 @@ namespace TelbeLor.style
                 int i = 0;
                 foreach (var item in ItemSource.MediaFiles)
                 {
-                    if (item.mediaFile == currentMeida)
+                    if (item.mediaFile == currentMedia)
                     {
                         end = i;
                         break;
@@ -865,7 +865,7 @@ namespace TelbeLor.style
             j = 0;
             foreach (var item in ItemSource.MediaFiles)
             {
-                if (item.mediaFile == currentMeida)
+                if (item.mediaFile == currentMedia)
                 {
                     start2 = j;
                     break;
