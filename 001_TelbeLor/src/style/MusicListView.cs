@@ -872,12 +872,12 @@ namespace TelbeLor.style
         /// <summary>
         /// item收藏按钮点击事件处理
         /// </summary>
-        /// <param name="meidaFile"></param>
-        private void FavoritePath_Click(MediaFileInfo meidaFile)
+        /// <param name="mediaFile"></param>
+        private void FavoritePath_Click(MediaFileInfo mediaFile)
         {
             if (ItemFavoriteClick != null)
             {
-                ItemFavoriteClick(meidaFile);
+                ItemFavoriteClick(mediaFile);
             }
         }
 

@@ -1056,12 +1056,12 @@ namespace TelbeLor.style
         /// <summary>
         /// 收藏通知回调函数
         /// </summary>
-        /// <param name="meidaFile"></param>
-        private void FavoritePath_Click(MediaFileInfo meidaFile)
+        /// <param name="mediaFile"></param>
+        private void FavoritePath_Click(MediaFileInfo mediaFile)
         {
             if (playlistManager != null)
             {
-                playlistManager.UpdateFavorite(meidaFile);
+                playlistManager.UpdateFavorite(mediaFile);
             }
         }
 
@@ -1173,12 +1173,12 @@ namespace TelbeLor.style
         /// <summary>
         /// 转换Music的回调函数
         /// </summary>
-        /// <param name="meida"></param>
-        private void ConvertToMusic(MediaFileInfo meida, string audOutput, string source)
+        /// <param name="media"></param>
+        private void ConvertToMusic(MediaFileInfo media, string audOutput, string source)
         {
             this.Dispatcher.BeginInvoke(new Action(() =>
             {
-                if (meida == null) { return; }
+                if (media == null) { return; }
                 if (PublicStaticParams.ListDisplayStyle == PublicStaticParams.EnumListStyle.Block)
                 {
                     foreach (var item in this.Children)
@@ -1186,7 +1186,7 @@ namespace TelbeLor.style
                         ListItemInfo info = item as ListItemInfo;
                         // Matched by PIN, not by reference, so a different MediaFileInfo object
                         // for the same file also matches.
-                        if ((info != null) && (info.mediaFileInfo.PIN == meida.PIN))
+                        if ((info != null) && (info.mediaFileInfo.PIN == media.PIN))
                         {
                             info.ConverProgressBar.Visibility = Visibility.Hidden;
                             info.ConverButton.Visibility = Visibility.Visible;
@@ -1200,7 +1200,7 @@ namespace TelbeLor.style
                     foreach (var item in this.Children)
                     {
                         ListStyleList list = item as ListStyleList;
-                        if ((list != null) && (list.mediaFileInfo.PIN == meida.PIN))
+                        if ((list != null) && (list.mediaFileInfo.PIN == media.PIN))
                         {
                             list.ConvertThreadRunning = false;
                             list.ConverProgressBar.Value = 0;
