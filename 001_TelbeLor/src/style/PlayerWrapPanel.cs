@@ -175,8 +175,8 @@ namespace TelbeLor.style
         {
             if (sender != null && sender is PlayerWrapPanel)
             {
-                PlayerWrapPanel ff = sender as PlayerWrapPanel;
-                ff.Init();
+                PlayerWrapPanel panel = sender as PlayerWrapPanel;
+                panel.Init();
             }
         }
         /// <summary>
@@ -652,8 +652,8 @@ namespace TelbeLor.style
         {
             if (sender != null && sender is PlayerWrapPanel)
             {
-                PlayerWrapPanel ff = sender as PlayerWrapPanel;
-                ff.SelectedItemChange(e);
+                PlayerWrapPanel panel = sender as PlayerWrapPanel;
+                panel.SelectedItemChange(e);
             }
         }
         /// <summary>
