@@ -1208,7 +1208,7 @@ namespace TelbeLor.style
                             list.ConverButton.Visibility = Visibility.Visible;
                             // The convert controls stay shown only while the mouse is over the
                             // row.
-                            list.ConvertGrid.Visibility = (Visibility)(list.IsMouseIn ? Visibility.Visible : Visibility.Collapsed);
+                            list.ConvertGrid.Visibility = list.IsMouseIn ? Visibility.Visible : Visibility.Collapsed;
                             break;
                         }
                     }
