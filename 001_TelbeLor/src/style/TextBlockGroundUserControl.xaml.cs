@@ -36,21 +36,18 @@ namespace TelbeLor.style
             // to 100, then 2 every 0.2 s up to 140, then 2 every second up to 180.
             if (BackRt.Width < this.ActualWidth/2)
             {
-                double widh = this.ActualWidth/10;
-                BackRt.Width += widh;
+                BackRt.Width += this.ActualWidth/10;
             }
             else if (BackRt.Width < this.ActualWidth*0.7)
             {
 
                 dsTimer.Interval = TimeSpan.FromSeconds(0.2);
-                double widh = this.ActualWidth / 100;
-                BackRt.Width += widh;
+                BackRt.Width += this.ActualWidth / 100;
             }
             else if (BackRt.Width < this.ActualWidth * 0.9)
             {
                 dsTimer.Interval = TimeSpan.FromSeconds(1);
-                double widh = this.ActualWidth / 100;
-                BackRt.Width += widh;
+                BackRt.Width += this.ActualWidth / 100;
             }
             else{
                 // Past 90% the timer stops and the bar stays put until StopProgress clears it.
