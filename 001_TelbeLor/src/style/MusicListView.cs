@@ -885,14 +885,14 @@ namespace TelbeLor.style
         {
             bool result = false;
             double verticalOffSet = ParentSViewer.VerticalOffset;
-            double viewporHeight = ParentSViewer.ViewportHeight;
+            double viewportHeight = ParentSViewer.ViewportHeight;
             double extentHeight = ParentSViewer.ExtentHeight;
 
             // An offset of 0 never counts as the bottom, so a list that fits without scrolling
             // does not page on scroll events. The comparison is exact.
             if (verticalOffSet != 0)
             {
-                if ((verticalOffSet + viewporHeight) == extentHeight)
+                if ((verticalOffSet + viewportHeight) == extentHeight)
                 {
                     result = true;
                 }
