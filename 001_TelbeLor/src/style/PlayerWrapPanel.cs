@@ -329,14 +329,14 @@ namespace TelbeLor.style
         {
             //EnumListStyle.Block时ListItemThumb较为复杂，ScrollBar显示比较和谐
             bool isAtBottom = false;
-            double VerticalOffest = ParentSViewer.VerticalOffset;
+            double VerticalOffset = ParentSViewer.VerticalOffset;
             double ViewportHeight = ParentSViewer.ViewportHeight;
             double ExtentHeight = ParentSViewer.ExtentHeight;
-            if (VerticalOffest != 0)
+            if (VerticalOffset != 0)
             {
                 // This is an exact floating-point comparison; an offset that stops short of the
                 // extent counts as not at the bottom.
-                if (VerticalOffest + ViewportHeight == ExtentHeight)
+                if (VerticalOffset + ViewportHeight == ExtentHeight)
                 {
                     isAtBottom = true;
                 }
@@ -345,7 +345,7 @@ namespace TelbeLor.style
                     isAtBottom = false;
                 }
             }
-            else//VerticalOffest为0，可能是滚动条没有滚动过或者文件不够滚动条不会显示
+            else//VerticalOffset为0，可能是滚动条没有滚动过或者文件不够滚动条不会显示
             {
                 isAtBottom = false;
             }
