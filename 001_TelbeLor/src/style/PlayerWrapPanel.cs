@@ -1277,8 +1277,8 @@ namespace TelbeLor.style
                 double mainheight = ParentSViewer.ActualHeight;
                 // Rows that fit the visible height, truncated. Example: 500 high with rows 40 high
                 // adds 12 items; a height below one row adds none.
-                int stuffHeighe = (int)(mainheight/PublicStaticParams.ListStyleListhHeight);
-                DisplayItemNumber = (DisplayItemNumber + stuffHeighe);
+                int visibleRows = (int)(mainheight/PublicStaticParams.ListStyleListhHeight);
+                DisplayItemNumber = (DisplayItemNumber + visibleRows);
                 if (DisplayItemNumber > ItemSource.Count) { DisplayItemNumber = ItemSource.Count; }
             }
         }
