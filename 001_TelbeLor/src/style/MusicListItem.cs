@@ -77,7 +77,7 @@ namespace TelbeLor.style
 		public MusicListItem()
 		{
 			InitializeComponent();
-			FavoriteImage.MouseDown += FavoritImage_MouseDown;
+			FavoriteImage.MouseDown += FavoriteImage_MouseDown;
 		}
 
 		private void UserControl_Loaded(object sender, RoutedEventArgs e)
@@ -98,7 +98,7 @@ namespace TelbeLor.style
 			}
 		}
 
-		private void FavoritImage_MouseDown(object sender, MouseButtonEventArgs e)
+		private void FavoriteImage_MouseDown(object sender, MouseButtonEventArgs e)
 		{
 			// Any positive Favorite counts as on. The toggle stores only 0 or 1 before listeners
 			// are told.
