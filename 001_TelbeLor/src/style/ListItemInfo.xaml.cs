@@ -303,16 +303,16 @@ namespace TelbeLor.style
             thread.Start();
 
             //统计
-            ConverterType converType = (ConverterType)Enum.Parse(typeof(ConverterType), type, true);
+            ConverterType convertType = (ConverterType)Enum.Parse(typeof(ConverterType), type, true);
             // Only an exact "local" counts as local. Any other value, including null, is counted
             // as YouTube.
             if (string.Compare(mediaFileInfo.Source, "local") == 0)
             {
-                Statistics.Instance.ConvertLocal(converType);
+                Statistics.Instance.ConvertLocal(convertType);
             }
             else
             {
-                Statistics.Instance.ConvertYouTube(converType);
+                Statistics.Instance.ConvertYouTube(convertType);
             }
 
         }
