@@ -130,7 +130,7 @@ namespace TelbeLor
             downloader.DownloadFinishEvent += downloader_DownloadFinishEvent;
             downloader.DownloadProgressEvent += downloader_DownloadProgressEvent;
 
-            downloader.StartDeownloadFile(String.Format("{0}upgrade.temp", General.GetConfigPath()), tmpStatus.UpgradePack);
+            downloader.StartDownloadFile(String.Format("{0}upgrade.temp", General.GetConfigPath()), tmpStatus.UpgradePack);
         }
 
         void downloader_DownloadProgressEvent(object sender, DownloadFile.DownloadProgressEventArgs e)

@@ -195,7 +195,7 @@ namespace TelbeLor.style
                     DownloadFile down = new DownloadFile();
                     string NewFile = DownloadParam.OutputPath + @"\" + DateTime.Now.ToFileTime().ToString() + ".png";
                     down.DownloadFinishEvent += new EventHandler(Thumb_DownloadFinishEvent);
-                    down.StartDeownloadFile(NewFile, source.Thumbnail[0]);
+                    down.StartDownloadFile(NewFile, source.Thumbnail[0]);
                 }
             }
         }

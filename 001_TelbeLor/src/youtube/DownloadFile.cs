@@ -7,7 +7,7 @@ namespace TelbeLor.youtube
 {
     /// <summary>
     /// 下载文件类，可以下载任何类型的文件，带进度条
-    /// 调用StartDeownloadFile函数进行下载，调用Stop停止下载
+    /// 调用StartDownloadFile函数进行下载，调用Stop停止下载
     /// 下载进度使用注册事件，DownloadProgressEvent，下载任何通知不通知到同步上下文
     /// 因此界面使用需要处理跨线程的情况，状态使用DownloadFinishEvent通知，UI线程使用
     /// Dispatcher转调接收函数；下载出错DownloadErrorEvent，不显示模式对话框提示
@@ -179,7 +179,7 @@ namespace TelbeLor.youtube
         /// </summary>
         /// <param name="strFileName">保存文件的名称</param>
         /// <param name="url">要下载文件的连接</param>
-        public void StartDeownloadFile(string strFileName, string url)
+        public void StartDownloadFile(string strFileName, string url)
         {
             FileName=strFileName;
             URL=url;
