@@ -191,7 +191,7 @@ namespace TelbeLor.youtube
             myThread.Start(object1);
         }
 
-        public bool StartDeownloadFileSync(string strFileName, string url)
+        public bool StartDownloadFileSync(string strFileName, string url)
         {
             FileName=strFileName;
             URL=url;

@@ -136,7 +136,7 @@ namespace TelbeLor.youtube
                 #endregion
                 string dllpath = General.GetConfigPath() + "youtube_dl.zip";
                 DownloadFile thisDownloadFile = new DownloadFile();
-                if (!thisDownloadFile.StartDeownloadFileSync(dllpath, PublicStaticParams.YouTubeUpdateUrl))//YouTube更新地址
+                if (!thisDownloadFile.StartDownloadFileSync(dllpath, PublicStaticParams.YouTubeUpdateUrl))//YouTube更新地址
                 {
                     this.Upgrading.ReleaseMutex();
                     return false;
