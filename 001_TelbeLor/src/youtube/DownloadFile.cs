@@ -69,7 +69,7 @@ namespace TelbeLor.youtube
         /// </summary>
         public event EventHandler DownloadErrorEvent;
         //下线程处理过程
-        private static void DeownloadFile(object ParObject)
+        private static void Download(object ParObject)
         {
             //下载功能线程处理函数
             DownloadFile thisDownloadFile=ParObject as DownloadFile;
@@ -185,7 +185,7 @@ namespace TelbeLor.youtube
             URL=url;
             UseStopFlag=false;
             //使用线程实现
-            ParameterizedThreadStart pts = new ParameterizedThreadStart(DeownloadFile);
+            ParameterizedThreadStart pts = new ParameterizedThreadStart(Download);
             myThread = new Thread(pts);
             object object1 = this;
             myThread.Start(object1);
@@ -197,7 +197,7 @@ namespace TelbeLor.youtube
             URL=url;
             DownloadErrorEvent +=this.DownloadFile_DownloadErrorEvent;
             DownloadFinishEvent+=this.DownloadFile_DownloadFinishEvent;
-            DeownloadFile(this);
+            Download(this);
             return this.finish;
         }
 
