@@ -135,12 +135,12 @@ namespace TelbeLor
 
         void downloader_DownloadProgressEvent(object sender, DownloadFile.DownloadProgressEventArgs e)
         {
-            double tmpProgress = ((double)((double)e.DonwloadSize * 100 / (double)e.FileSize));
+            double tmpProgress = ((double)((double)e.DownloadSize * 100 / (double)e.FileSize));
 
             this.Dispatcher.BeginInvoke((Action)(() =>
             {
                 DownloadProgressBar.Value = tmpProgress;
-                ProgressText.Text = String.Format("{0} of {1}", PublicStaticParams.GetDeciSizeFormat((Double)e.DonwloadSize, 1), PublicStaticParams.GetDeciSizeFormat((Double)e.FileSize, 1));
+                ProgressText.Text = String.Format("{0} of {1}", PublicStaticParams.GetDeciSizeFormat((Double)e.DownloadSize, 1), PublicStaticParams.GetDeciSizeFormat((Double)e.FileSize, 1));
             }));
 
         }

@@ -42,7 +42,7 @@ namespace TelbeLor.youtube
             public DownloadProgressEventArgs(long filesize, long downloadsize)
             {
                 this.FileSize=filesize;
-                this.DonwloadSize=downloadsize;
+                this.DownloadSize=downloadsize;
             }
             /// <summary>
             /// 待下载的文件大小
@@ -51,7 +51,7 @@ namespace TelbeLor.youtube
             /// <summary>
             /// 已经下载完成的部分
             /// </summary>
-            public readonly long DonwloadSize;
+            public readonly long DownloadSize;
         }
         /// <summary>
         /// 下载进度事件处理函数
