@@ -15,7 +15,7 @@ namespace TelbeLor.youtube
     public class DownloadFile
     {
         //是否需要停止下载
-        private bool UseStopFlag;
+        private bool UserStopFlag;
         //下载文件大小
         private long FileSize;
         //已经下载数量
@@ -143,7 +143,7 @@ namespace TelbeLor.youtube
             {
                 if(myThread.IsAlive)
                 {
-                    UseStopFlag=true;
+                    UserStopFlag=true;
                     myThread.Join();
                     myThread=null;
                 }
@@ -171,7 +171,7 @@ namespace TelbeLor.youtube
         /// <returns></returns>
         public bool GetUserStopFlag()
         {
-            return this.UseStopFlag;
+            return this.UserStopFlag;
         }
         private Thread myThread;
         /// <summary>
@@ -183,7 +183,7 @@ namespace TelbeLor.youtube
         {
             FileName=strFileName;
             URL=url;
-            UseStopFlag=false;
+            UserStopFlag=false;
             //使用线程实现
             ParameterizedThreadStart pts = new ParameterizedThreadStart(Download);
             myThread = new Thread(pts);
