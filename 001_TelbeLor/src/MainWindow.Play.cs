@@ -264,9 +264,9 @@ namespace TelbeLor
                     }
 
                     //set vlc ratote to default
-                    if (PublicStaticParams.VlcRatoteType != PublicStaticParams.RatoteType.Default)
+                    if (PublicStaticParams.VlcRotateType != PublicStaticParams.RotateType.Default)
                     {
-                        PublicStaticParams.VlcRatoteType = PublicStaticParams.RatoteType.Default;
+                        PublicStaticParams.VlcRotateType = PublicStaticParams.RotateType.Default;
                         this.vlcPlayer.Rotate();
                     }
 

@@ -1347,78 +1347,78 @@ namespace TelbeLor
         /// </summary>
         private void RotateClick(object sender, RoutedEventArgs e)
         {
-            PublicStaticParams.RatoteType oldRotateType = PublicStaticParams.VlcRatoteType;
+            PublicStaticParams.RotateType oldRotateType = PublicStaticParams.VlcRotateType;
             MenuItem mitem = (MenuItem)sender;
             if (mitem != null)
             {
                 switch (mitem.TabIndex)
                 {
                     case 0:
-                        PublicStaticParams.VlcRatoteType = PublicStaticParams.RatoteType.Default;
+                        PublicStaticParams.VlcRotateType = PublicStaticParams.RotateType.Default;
                         break;
                     case 1:
-                        switch (PublicStaticParams.VlcRatoteType)
+                        switch (PublicStaticParams.VlcRotateType)
                         {
-                            case PublicStaticParams.RatoteType.Default:
-                                PublicStaticParams.VlcRatoteType = PublicStaticParams.RatoteType.Transform270;
+                            case PublicStaticParams.RotateType.Default:
+                                PublicStaticParams.VlcRotateType = PublicStaticParams.RotateType.Transform270;
                                 break;
-                            case PublicStaticParams.RatoteType.Transform90:
-                                PublicStaticParams.VlcRatoteType = PublicStaticParams.RatoteType.Default;
+                            case PublicStaticParams.RotateType.Transform90:
+                                PublicStaticParams.VlcRotateType = PublicStaticParams.RotateType.Default;
                                 break;
-                            case PublicStaticParams.RatoteType.Transform180:
-                                PublicStaticParams.VlcRatoteType = PublicStaticParams.RatoteType.Transform90;
+                            case PublicStaticParams.RotateType.Transform180:
+                                PublicStaticParams.VlcRotateType = PublicStaticParams.RotateType.Transform90;
                                 break;
-                            case PublicStaticParams.RatoteType.Transform270:
-                                PublicStaticParams.VlcRatoteType = PublicStaticParams.RatoteType.Transform180;
+                            case PublicStaticParams.RotateType.Transform270:
+                                PublicStaticParams.VlcRotateType = PublicStaticParams.RotateType.Transform180;
                                 break;
                             default:
-                                PublicStaticParams.VlcRatoteType = PublicStaticParams.RatoteType.Transform270;
+                                PublicStaticParams.VlcRotateType = PublicStaticParams.RotateType.Transform270;
                                 break;
                         }
                         break;
                     case 2:
-                        switch (PublicStaticParams.VlcRatoteType)
+                        switch (PublicStaticParams.VlcRotateType)
                         {
-                            case PublicStaticParams.RatoteType.Default:
-                                PublicStaticParams.VlcRatoteType = PublicStaticParams.RatoteType.Transform90;
+                            case PublicStaticParams.RotateType.Default:
+                                PublicStaticParams.VlcRotateType = PublicStaticParams.RotateType.Transform90;
                                 break;
-                            case PublicStaticParams.RatoteType.Transform90:
-                                PublicStaticParams.VlcRatoteType = PublicStaticParams.RatoteType.Transform180;
+                            case PublicStaticParams.RotateType.Transform90:
+                                PublicStaticParams.VlcRotateType = PublicStaticParams.RotateType.Transform180;
                                 break;
-                            case PublicStaticParams.RatoteType.Transform180:
-                                PublicStaticParams.VlcRatoteType = PublicStaticParams.RatoteType.Transform270;
+                            case PublicStaticParams.RotateType.Transform180:
+                                PublicStaticParams.VlcRotateType = PublicStaticParams.RotateType.Transform270;
                                 break;
-                            case PublicStaticParams.RatoteType.Transform270:
-                                PublicStaticParams.VlcRatoteType = PublicStaticParams.RatoteType.Default;
+                            case PublicStaticParams.RotateType.Transform270:
+                                PublicStaticParams.VlcRotateType = PublicStaticParams.RotateType.Default;
                                 break;
                             default:
-                                PublicStaticParams.VlcRatoteType = PublicStaticParams.RatoteType.Transform90;
+                                PublicStaticParams.VlcRotateType = PublicStaticParams.RotateType.Transform90;
                                 break;
                         }
                         break;
                     case 3:
-                        PublicStaticParams.VlcRatoteType = PublicStaticParams.RatoteType.Hflip;
+                        PublicStaticParams.VlcRotateType = PublicStaticParams.RotateType.Hflip;
                         break;
                     case 4:
-                        PublicStaticParams.VlcRatoteType = PublicStaticParams.RatoteType.Vflip;
+                        PublicStaticParams.VlcRotateType = PublicStaticParams.RotateType.Vflip;
                         break;
                 }
 
                 vlcPlayer.Rotate();
 
                 //Resize the meida size window
-                if (oldRotateType == PublicStaticParams.RatoteType.Default || oldRotateType == PublicStaticParams.RatoteType.Transform180 
-                    || oldRotateType == PublicStaticParams.RatoteType.Hflip || oldRotateType == PublicStaticParams.RatoteType.Vflip)
+                if (oldRotateType == PublicStaticParams.RotateType.Default || oldRotateType == PublicStaticParams.RotateType.Transform180 
+                    || oldRotateType == PublicStaticParams.RotateType.Hflip || oldRotateType == PublicStaticParams.RotateType.Vflip)
                 {
-                    if (PublicStaticParams.VlcRatoteType == PublicStaticParams.RatoteType.Transform270 || PublicStaticParams.VlcRatoteType == PublicStaticParams.RatoteType.Transform90)
+                    if (PublicStaticParams.VlcRotateType == PublicStaticParams.RotateType.Transform270 || PublicStaticParams.VlcRotateType == PublicStaticParams.RotateType.Transform90)
                     {
                         mainWin.ChangeMeidaSize();
                     }
                 }
-                else if (oldRotateType == PublicStaticParams.RatoteType.Transform270 || oldRotateType == PublicStaticParams.RatoteType.Transform90)
+                else if (oldRotateType == PublicStaticParams.RotateType.Transform270 || oldRotateType == PublicStaticParams.RotateType.Transform90)
                 {
-                    if (PublicStaticParams.VlcRatoteType == PublicStaticParams.RatoteType.Default || PublicStaticParams.VlcRatoteType == PublicStaticParams.RatoteType.Transform180 
-                        || PublicStaticParams.VlcRatoteType == PublicStaticParams.RatoteType.Hflip || PublicStaticParams.VlcRatoteType == PublicStaticParams.RatoteType.Vflip)
+                    if (PublicStaticParams.VlcRotateType == PublicStaticParams.RotateType.Default || PublicStaticParams.VlcRotateType == PublicStaticParams.RotateType.Transform180 
+                        || PublicStaticParams.VlcRotateType == PublicStaticParams.RotateType.Hflip || PublicStaticParams.VlcRotateType == PublicStaticParams.RotateType.Vflip)
                     {
                         mainWin.ChangeMeidaSize();
                     }

@@ -264,7 +264,7 @@ namespace TelbeLor
         /// <summary>
         /// Default is -1 so the named transforms number from 0.
         /// </summary>
-        public enum RatoteType
+        public enum RotateType
         {
             Default = -1,
             Transform90,
@@ -276,7 +276,7 @@ namespace TelbeLor
             Antitranspose
         }
 
-        public static RatoteType VlcRatoteType = RatoteType.Default;
+        public static RotateType VlcRotateType = RotateType.Default;
 
         public enum Anaglyph3DType
         {

@@ -184,33 +184,33 @@ namespace TelbeLor
         }
 
         /// <summary>
-        /// The engine's transform filter options for PublicStaticParams.VlcRatoteType; none for
+        /// The engine's transform filter options for PublicStaticParams.VlcRotateType; none for
         /// Default.
         /// </summary>
         private static string[] GetRotateOptions()
         {
             string type;
-            switch (PublicStaticParams.VlcRatoteType)
+            switch (PublicStaticParams.VlcRotateType)
             {
-                case PublicStaticParams.RatoteType.Transform90:
+                case PublicStaticParams.RotateType.Transform90:
                     type = "90";
                     break;
-                case PublicStaticParams.RatoteType.Transform180:
+                case PublicStaticParams.RotateType.Transform180:
                     type = "180";
                     break;
-                case PublicStaticParams.RatoteType.Transform270:
+                case PublicStaticParams.RotateType.Transform270:
                     type = "270";
                     break;
-                case PublicStaticParams.RatoteType.Hflip:
+                case PublicStaticParams.RotateType.Hflip:
                     type = "hflip";
                     break;
-                case PublicStaticParams.RatoteType.Vflip:
+                case PublicStaticParams.RotateType.Vflip:
                     type = "vflip";
                     break;
-                case PublicStaticParams.RatoteType.Transpose:
+                case PublicStaticParams.RotateType.Transpose:
                     type = "transpose";
                     break;
-                case PublicStaticParams.RatoteType.Antitranspose:
+                case PublicStaticParams.RotateType.Antitranspose:
                     type = "antitranspose";
                     break;
                 default:
@@ -250,7 +250,7 @@ namespace TelbeLor
         }
 
         /// <summary>
-        /// Applies PublicStaticParams.VlcRatoteType. The engine takes the transform only when a
+        /// Applies PublicStaticParams.VlcRotateType. The engine takes the transform only when a
         /// media is opened, so the media now playing or paused is opened again at its position.
         /// </summary>
         public void Rotate()
