@@ -135,7 +135,7 @@ namespace TelbeLor
 
         void downloader_DownloadProgressEvent(object sender, DownloadFile.DownloadProgressEventArgs e)
         {
-            double tmpProgress = ((double)((double)e.DownloadSize * 100 / (double)e.FileSize));
+            double tmpProgress = (double)e.DownloadSize * 100 / (double)e.FileSize;
 
             this.Dispatcher.BeginInvoke((Action)(() =>
             {
