@@ -187,8 +187,7 @@ namespace TelbeLor.youtube
             //使用线程实现
             ParameterizedThreadStart pts = new ParameterizedThreadStart(Download);
             myThread = new Thread(pts);
-            object object1 = this;
-            myThread.Start(object1);
+            myThread.Start(this);
         }
 
         public bool StartDownloadFileSync(string strFileName, string url)
