@@ -385,7 +385,7 @@ namespace TelbeLor
         /// of their mediaFileInfo. Returns the first match, or null when nothing in the list refers
         /// to that file.
         /// </summary>
-        public static ConvertMusic CheckMeidaFileInfoInConvertMusicList(MediaFileInfo info)
+        public static ConvertMusic CheckMediaFileInfoInConvertMusicList(MediaFileInfo info)
         {
             foreach (var item in ConvertingMusicList)
             {

@@ -134,7 +134,7 @@ namespace TelbeLor.style
                 new GridLength(10) : GridLength.Auto;
             // A conversion already running for this file is rejoined, so a rebuilt item keeps
             // showing its progress.
-            ConvertMusic convertMusic = PublicStaticParams.CheckMeidaFileInfoInConvertMusicList(mediaFileInfo);
+            ConvertMusic convertMusic = PublicStaticParams.CheckMediaFileInfoInConvertMusicList(mediaFileInfo);
             if (convertMusic != null)
             {
                 convertMusic.ConvertPosition += ConvertPositionChange;

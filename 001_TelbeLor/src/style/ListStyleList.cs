@@ -170,7 +170,7 @@ namespace TelbeLor.style
 		{
 			// A conversion started from an earlier row for this file is still in the shared list.
 			// The handler is attached here so this row's bar follows it.
-			ConvertMusic convertMusic = PublicStaticParams.CheckMeidaFileInfoInConvertMusicList(mediaFileInfo);
+			ConvertMusic convertMusic = PublicStaticParams.CheckMediaFileInfoInConvertMusicList(mediaFileInfo);
 			if (convertMusic != null)
 			{
 				convertMusic.ConvertPosition -= ConvertPositionChange;
