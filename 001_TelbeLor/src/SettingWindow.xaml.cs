@@ -22,7 +22,7 @@ namespace TelbeLor
         /// </summary>
         SettingConfigXml xmlInstance;
         private string hostname = string.Empty;
-        private string nworkname = string.Empty;
+        private string networkName = string.Empty;
         private LibAirplayWrapper.Airplay airplayit;
         /// <summary>
         /// airPlay may be null; every use of it checks for null first.
@@ -54,9 +54,9 @@ namespace TelbeLor
                 foreach (dynamic networkConnection in networkConnections)
                 {
                     dynamic network = networkConnection.GetNetwork();
-                    this.nworkname = network.GetName();
+                    this.networkName = network.GetName();
 
-                    airplayitName.Text = this.nworkname;
+                    airplayitName.Text = this.networkName;
                     break;
                 }
             }
@@ -117,12 +117,12 @@ namespace TelbeLor
             this.VideoTextBox.Text = xmlInstance.ConvertAudioPath;
             this.MirrorTextBox.Text = xmlInstance.MirrorVideosPath;
 
-            // Runs before the switch state is applied, so hostname and nworkname are filled before
+            // Runs before the switch state is applied, so hostname and networkName are filled before
             // anything copies them into the labels.
             InitAirplayit();
             airplayerChecker.IsChecked = xmlInstance.AirplayitServiceOpen;
             stautsName.Text = xmlInstance.AirplayitServiceOpen ? PublicStaticParams.FindSourceValue("Running_Text") : PublicStaticParams.FindSourceValue("Stopped_Text");
-            airplayitName.Text = xmlInstance.AirplayitServiceOpen ? nworkname : "-";
+            airplayitName.Text = xmlInstance.AirplayitServiceOpen ? networkName : "-";
             computerName.Text =  xmlInstance.AirplayitServiceOpen ? hostname : "-";
 
             // Shows a sample address when none is stored. It is saved only while the proxy box is
@@ -351,7 +351,7 @@ namespace TelbeLor
             var ischecked = this.airplayerChecker.IsChecked;
 
             stautsName.Text = ischecked ? PublicStaticParams.FindSourceValue("Running_Text") : PublicStaticParams.FindSourceValue("Stopped_Text");
-            airplayitName.Text = ischecked ? nworkname : "-";
+            airplayitName.Text = ischecked ? networkName : "-";
             computerName.Text = ischecked ? hostname : "-";
 
             if (airplayit == null) { return; }
