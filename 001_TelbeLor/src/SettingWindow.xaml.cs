@@ -317,10 +317,10 @@ namespace TelbeLor
             // SaveToXml below still runs.
             try
             {
-                var textBonck = this.FontCombox.SelectedItem as TextBlock;
-                if (textBonck != null)
+                var textBlock = this.FontCombox.SelectedItem as TextBlock;
+                if (textBlock != null)
                 {
-                    xmlInstance.VlcFontFamily = textBonck.FontFamily.Source;
+                    xmlInstance.VlcFontFamily = textBlock.FontFamily.Source;
                 }
                 else
                 {
