@@ -125,13 +125,13 @@ namespace TelbeLor
              
         private void DisplayLogs(UpgradeLog us)
         {
-            SettingConfigXml sceonfig=SettingConfigXml.GetInstance();
-            if (sceonfig == null)
+            SettingConfigXml config=SettingConfigXml.GetInstance();
+            if (config == null)
                 return;
             System.Collections.Generic.List<UpgradeItem> list = null;
             // The log language follows the interface setting: English reads Logs, Japanese reads
             // Logs_jp.
-            switch (sceonfig.LanguageIndex)
+            switch (config.LanguageIndex)
             { 
                 case (int)TelbeLor.Language.English:                
                     list = us.Logs;
