@@ -93,7 +93,7 @@ namespace TelbeLor
             }
         }
 
-        public void InitInstallStauts()
+        public void InitInstallStatus()
         {
             Upgrade.UpgradeStatus tmpUpgradeStatus = Upgrade.UpgradeHelper.GetUpgradeStatus(General.GetConfigPath());
             if (tmpUpgradeStatus != null)

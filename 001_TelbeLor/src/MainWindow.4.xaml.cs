@@ -967,7 +967,7 @@ namespace TelbeLor
         {
             AutoUpgradeWindow frmAutoUpgrade = new AutoUpgradeWindow();
             frmAutoUpgrade.Owner = this;
-            frmAutoUpgrade.InitInstallStauts();
+            frmAutoUpgrade.InitInstallStatus();
             // ShowDialog blocks until the upgrade window closes.
             frmAutoUpgrade.ShowDialog();
             frmAutoUpgrade.Close();
