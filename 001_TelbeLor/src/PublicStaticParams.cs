@@ -417,7 +417,7 @@ namespace TelbeLor
         // 强制判定为音乐，窗口不会最大化
         public static bool GlobalPlayingAudio = false;
         //是否播放完成
-        public static bool VideoEndNoraml = false;
+        public static bool VideoEndNormal = false;
         public static int RecentFileCount = 5;
 
         public static bool IsSenderPlayer = false;
