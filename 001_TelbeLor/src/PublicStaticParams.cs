@@ -541,7 +541,7 @@ namespace TelbeLor
 
         public static String ConverterName = "GalteLor HD Video Converter Deluxe";
         public static String HdProfileId = "018000001";
-        public static String AirplayProlfileId = "002006005";
+        public static String AirplayProfileId = "002006005";
         public static string ConverterInstallPath = string.Empty;
         public static bool ConverterHasInstalled = false;
 

@@ -250,7 +250,7 @@ namespace TelbeLor.style
             if (PublicStaticParams.ConverterHasInstalled)
             {
                 // Same check as the HD menu entry, but this path uses the Airplay profile.
-                PublicStaticParams.GaltelorHDConverterStart(this.mediaFileInfo.Path, PublicStaticParams.AirplayProlfileId);
+                PublicStaticParams.GaltelorHDConverterStart(this.mediaFileInfo.Path, PublicStaticParams.AirplayProfileId);
             }
             else
             {

@@ -219,7 +219,7 @@ namespace TelbeLor.style
 		{
 			if (PublicStaticParams.ConverterHasInstalled)
 			{
-				PublicStaticParams.GaltelorHDConverterStart(mediaFileInfo.Path, PublicStaticParams.AirplayProlfileId);
+				PublicStaticParams.GaltelorHDConverterStart(mediaFileInfo.Path, PublicStaticParams.AirplayProfileId);
 			}
 			else
 			{
