@@ -62,8 +62,8 @@ namespace TelbeLor
             if (_instance != null)
             {
                 var userConfigFile = General.GetConfigPath() + "User.config";
-                var userJsonText = Upgrade.XmlSerializerHelper.XmlSerialize(_instance);
-                File.WriteAllText(userConfigFile, userJsonText);
+                var userXmlText = Upgrade.XmlSerializerHelper.XmlSerialize(_instance);
+                File.WriteAllText(userConfigFile, userXmlText);
             }
         }
     }
