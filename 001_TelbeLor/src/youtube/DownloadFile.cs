@@ -85,10 +85,10 @@ namespace TelbeLor.youtube
             {
                 fs = new FileStream(thisDownloadFile.FileName, FileMode.Create);
                 HttpWebRequest netrequest = (HttpWebRequest)WebRequest.Create(thisDownloadFile.URL);
-                HttpWebResponse netresponce = (HttpWebResponse)netrequest.GetResponse();
-                if((HttpStatusCode.OK==netresponce.StatusCode))
+                HttpWebResponse netresponse = (HttpWebResponse)netrequest.GetResponse();
+                if((HttpStatusCode.OK==netresponse.StatusCode))
                 {
-                    thisDownloadFile.FileSize = netresponce.ContentLength;
+                    thisDownloadFile.FileSize = netresponse.ContentLength;
                 }
                 else
                 {
@@ -101,7 +101,7 @@ namespace TelbeLor.youtube
                 }
                
 
-                Stream respStrem = netresponce.GetResponseStream();
+                Stream respStrem = netresponse.GetResponseStream();
                 byte[] databuffer = new byte[1024*10];
                 int readlen = 0;
                 readlen = respStrem.Read(databuffer, 0, 1024 * 10);
