@@ -101,10 +101,10 @@ namespace TelbeLor.youtube
                 }
                
 
-                Stream respStrem = netresponse.GetResponseStream();
+                Stream respStream = netresponse.GetResponseStream();
                 byte[] databuffer = new byte[1024*10];
                 int readlen = 0;
-                readlen = respStrem.Read(databuffer, 0, 1024 * 10);
+                readlen = respStream.Read(databuffer, 0, 1024 * 10);
                 thisDownloadFile.DownloadSize = 0;
                 while (readlen > 0)
                 {
@@ -119,10 +119,10 @@ namespace TelbeLor.youtube
                         DownloadProgressEventArgs newArgs = new DownloadProgressEventArgs(thisDownloadFile.FileSize, thisDownloadFile.DownloadSize);
                         thisDownloadFile.DownloadProgressEvent(thisDownloadFile, newArgs);
                     }
-                    readlen = respStrem.Read(databuffer, 0, 1024 * 10);
+                    readlen = respStream.Read(databuffer, 0, 1024 * 10);
                 }
                 fs.Close();
-                respStrem.Close();
+                respStream.Close();
                 if(null!=thisDownloadFile.DownloadFinishEvent)
                     thisDownloadFile.DownloadFinishEvent(thisDownloadFile, new EventArgs());
             }
