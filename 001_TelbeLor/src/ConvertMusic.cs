@@ -94,14 +94,14 @@ namespace TelbeLor
                 if (MusicDuration > 0 && matchText.Success)
                 {
                     int hour = Convert.ToInt32(matchText.Groups[1].Value);
-                    int minut = Convert.ToInt32(matchText.Groups[2].Value);
+                    int minute = Convert.ToInt32(matchText.Groups[2].Value);
                     int second = Convert.ToInt32(matchText.Groups[3].Value);
                     int Millisec = Convert.ToInt32(matchText.Groups[4].Value);
 
                     // The fraction is in hundredths of a second. For example, time=00:01:30.50 gives
                     // 90 s * 1000 + 50 * 10 = 90500 ms. Against a duration of 180000 ms, the reported
                     // percent is 90500*100/180000 = 50, using integer division.
-                    UInt64 Duration = (UInt64)((hour * 60 + minut) * 60 + second) * 1000 + (UInt64)Millisec * 10;
+                    UInt64 Duration = (UInt64)((hour * 60 + minute) * 60 + second) * 1000 + (UInt64)Millisec * 10;
 
                     //返回进度
                     if (ConvertPosition != null)
@@ -116,11 +116,11 @@ namespace TelbeLor
                 if (matchText.Success)
                 {
                     int hour = Convert.ToInt32(matchText.Groups[1].Value);
-                    int minut = Convert.ToInt32(matchText.Groups[2].Value);
+                    int minute = Convert.ToInt32(matchText.Groups[2].Value);
                     int second = Convert.ToInt32(matchText.Groups[3].Value);
                     int Millisec = Convert.ToInt32(matchText.Groups[4].Value);
 
-                    MusicDuration = (UInt64)((hour * 60 + minut) * 60 + second) * 1000 + (UInt64)Millisec * 10;
+                    MusicDuration = (UInt64)((hour * 60 + minute) * 60 + second) * 1000 + (UInt64)Millisec * 10;
                 }
             }
         }
