@@ -843,7 +843,7 @@ namespace TelbeLor
                         }
                     }
                     break;
-                case 0x020A://鼠标滚轮,调整窗口大小
+                case (int)PublicStaticParams.WMessages.WM_MOUSEWHEEL://鼠标滚轮,调整窗口大小
                     {
                         if (PublicStaticParams.WinSizeStyle != PublicStaticParams.WindowSizeStyle.FullScreen && GetVlcPlaying() && this.VlcVideoGrid.Visibility != System.Windows.Visibility.Collapsed && !this.LibraryGridVisibility)
                         {
@@ -866,7 +866,7 @@ namespace TelbeLor
 
                     }
                     break;
-                case 0x232:
+                case WM_EXITSIZEMOVE:
                     {
                         // WM_EXITSIZEMOVE. Resetting to Int32.MaxValue stops the next drag from
                         // being compared with the sizes of this one.
