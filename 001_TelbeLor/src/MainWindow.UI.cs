@@ -367,10 +367,10 @@ namespace TelbeLor
             // Only indexes 0 and 1 check a menu; any other value leaves both unchecked.
             switch (XmlInstance.LanguageIndex)
             {
-                case 0:
+                case (int)TelbeLor.Language.English:
                     enMenu.IsChecked = true;
                     break;
-                case 1:
+                case (int)TelbeLor.Language.Japanese:
                     jpMenu.IsChecked = true;
                     break;
             }
@@ -1028,10 +1028,10 @@ namespace TelbeLor
                     // UpgradeUrl.
                     switch (XmlInstance.LanguageIndex)
                     {
-                        case 0:
+                        case (int)TelbeLor.Language.English:
                             strUrl = upgradeInfo.UpgradeUrl;
                             break;
-                        case 1:
+                        case (int)TelbeLor.Language.Japanese:
                             strUrl = upgradeInfo.UpgradeUrl_jp;
                             break;
                     }
