@@ -674,9 +674,9 @@ namespace TelbeLor
         #region 窗口参数调整
         public void ChangeMeidaSize()
         {
-            InitMeidaSize((uint)MediaHeight, (uint)MediaWidth, true);
+            InitMediaSize((uint)MediaHeight, (uint)MediaWidth, true);
         }
-        public void InitMeidaSize(uint width, uint height, bool Ratote = false)
+        public void InitMediaSize(uint width, uint height, bool Ratote = false)
         {
             if (PublicStaticParams.WinSizeStyle == PublicStaticParams.WindowSizeStyle.FullScreen)
             {

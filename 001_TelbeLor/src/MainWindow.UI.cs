@@ -419,7 +419,7 @@ namespace TelbeLor
 
             if (vlcPlayer.PlayingState == MediaState.Playing || vlcPlayer.PlayingState == MediaState.Paused)
             {
-                InitMeidaSize((uint)MediaWidth, (uint)MediaHeight, false);
+                InitMediaSize((uint)MediaWidth, (uint)MediaHeight, false);
             }
         }
 

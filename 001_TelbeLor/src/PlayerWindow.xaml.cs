@@ -1451,11 +1451,11 @@ namespace TelbeLor
                         scale = 2;
                         break;
                 }
-                // InitMeidaSize keeps the size it is given as the media's own, so the video's own
+                // InitMediaSize keeps the size it is given as the media's own, so the video's own
                 // size is put back afterwards and the next choice scales from it again.
                 double mediaWidth = mainWin.MediaWidth;
                 double mediaHeight = mainWin.MediaHeight;
-                mainWin.InitMeidaSize((uint)(mediaWidth * scale), (uint)(mediaHeight * scale));
+                mainWin.InitMediaSize((uint)(mediaWidth * scale), (uint)(mediaHeight * scale));
                 mainWin.MediaWidth = mediaWidth;
                 mainWin.MediaHeight = mediaHeight;
             }
@@ -2561,7 +2561,7 @@ namespace TelbeLor
                     if (trackInfo.TrackType == TrackType.Video && iIndex++ == iPos)
                     {
                         VideoTrack vTrackInfo = trackInfo as VideoTrack;
-                        mainWin.InitMeidaSize(vTrackInfo.Width, vTrackInfo.Height, false);                
+                        mainWin.InitMediaSize(vTrackInfo.Width, vTrackInfo.Height, false);                
 
                         break;
                     }
