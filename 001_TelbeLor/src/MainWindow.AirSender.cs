@@ -672,7 +672,7 @@ namespace TelbeLor
         #endregion
 
         #region 窗口参数调整
-        public void ChangeMeidaSize()
+        public void ChangeMediaSize()
         {
             InitMediaSize((uint)MediaHeight, (uint)MediaWidth, true);
         }

@@ -1412,7 +1412,7 @@ namespace TelbeLor
                 {
                     if (PublicStaticParams.VlcRotateType == PublicStaticParams.RotateType.Transform270 || PublicStaticParams.VlcRotateType == PublicStaticParams.RotateType.Transform90)
                     {
-                        mainWin.ChangeMeidaSize();
+                        mainWin.ChangeMediaSize();
                     }
                 }
                 else if (oldRotateType == PublicStaticParams.RotateType.Transform270 || oldRotateType == PublicStaticParams.RotateType.Transform90)
@@ -1420,7 +1420,7 @@ namespace TelbeLor
                     if (PublicStaticParams.VlcRotateType == PublicStaticParams.RotateType.Default || PublicStaticParams.VlcRotateType == PublicStaticParams.RotateType.Transform180 
                         || PublicStaticParams.VlcRotateType == PublicStaticParams.RotateType.Hflip || PublicStaticParams.VlcRotateType == PublicStaticParams.RotateType.Vflip)
                     {
-                        mainWin.ChangeMeidaSize();
+                        mainWin.ChangeMediaSize();
                     }
                 }
             }
