@@ -676,7 +676,7 @@ namespace TelbeLor
         {
             InitMediaSize((uint)MediaHeight, (uint)MediaWidth, true);
         }
-        public void InitMediaSize(uint width, uint height, bool Ratote = false)
+        public void InitMediaSize(uint width, uint height, bool Rotate = false)
         {
             if (PublicStaticParams.WinSizeStyle == PublicStaticParams.WindowSizeStyle.FullScreen)
             {
@@ -703,7 +703,7 @@ namespace TelbeLor
             ResizeWindowSize(ref Cwidth, ref Cheight, true);
             double top;
             double left;
-            if (Ratote)
+            if (Rotate)
             {
                 top = this.Top;
                 left = this.Left;
