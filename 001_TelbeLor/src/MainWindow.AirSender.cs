@@ -291,7 +291,7 @@ namespace TelbeLor
                             StopByUser = true;
                             airpSenderTimer.IsEnabled = false;
                             AirplayingPathList.Clear();
-                            if (PublicStaticParams.PlaylistModeType != PublicStaticParams.EnumLoopType.Default && PlayMeidaFromList)
+                            if (PublicStaticParams.PlaylistModeType != PublicStaticParams.EnumLoopType.Default && PlayMediaFromList)
                             {
                                 LoopPlay();
                             }

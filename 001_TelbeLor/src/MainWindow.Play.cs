@@ -89,7 +89,7 @@ namespace TelbeLor
                     this.Play(path);
                     // The flag is cleared after Play is queued and run, marking this playback as
                     // not started from a list.
-                    PlayMeidaFromList = false;
+                    PlayMediaFromList = false;
                 }));
             }
             catch (Exception ex)

@@ -444,7 +444,7 @@ namespace TelbeLor
                     if (SelectedMediaFileInfo != null)
                     {
                         Play(SelectedMediaFileInfo.Path);
-                        PlayMeidaFromList = true;
+                        PlayMediaFromList = true;
                     }
                 }
             }));
@@ -502,7 +502,7 @@ namespace TelbeLor
                     {
                         Play(SelectedMediaFileInfo.Path);
 
-                        PlayMeidaFromList = true;
+                        PlayMediaFromList = true;
                     }
                 }
             }));

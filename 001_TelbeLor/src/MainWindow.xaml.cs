@@ -53,7 +53,7 @@ namespace TelbeLor
 
         private bool NeedChangeToDefaultUI = true;
         private volatile bool PlaylistInitFinesh;
-        private bool PlayMeidaFromList;
+        private bool PlayMediaFromList;
 
         public bool LibraryGridVisibility;
 
@@ -406,7 +406,7 @@ namespace TelbeLor
                     // Error is handled like Ended, so a failed item also moves on. Looping happens
                     // only when playback started from a list and the mode is not Default. Otherwise
                     // playback stops.
-                    if (PublicStaticParams.PlaylistModeType != PublicStaticParams.EnumLoopType.Default && PlayMeidaFromList)
+                    if (PublicStaticParams.PlaylistModeType != PublicStaticParams.EnumLoopType.Default && PlayMediaFromList)
                         LoopPlay();
                     else
                         Stop();
