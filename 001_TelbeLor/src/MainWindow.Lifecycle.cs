@@ -366,7 +366,7 @@ namespace TelbeLor
 
         /// <summary>
         /// BeginInvoke queues the work on this window's dispatcher whatever thread raises OnInit.
-        /// The views receive the manager before PlaylistLoad, and PlaylistInitFinesh is set only
+        /// The views receive the manager before PlaylistLoad, and PlaylistInitFinish is set only
         /// after loading. Exceptions inside the queued action are raised on the dispatcher, not in
         /// this catch.
         /// </summary>
@@ -384,7 +384,7 @@ namespace TelbeLor
 
                         playlistView.PlaylistLoad();
 
-                        PlaylistInitFinesh = true;
+                        PlaylistInitFinish = true;
                     }));
                 }
                 catch (Exception ex)

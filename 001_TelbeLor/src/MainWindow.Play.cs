@@ -31,7 +31,7 @@ namespace TelbeLor
             {
                 do
                 {
-                } while (PlaylistInitFinesh != true);
+                } while (PlaylistInitFinish != true);
 
                 this.Open(ParaFilePath);
             });

@@ -52,7 +52,7 @@ namespace TelbeLor
         private object SycObject = new Object();
 
         private bool NeedChangeToDefaultUI = true;
-        private volatile bool PlaylistInitFinesh;
+        private volatile bool PlaylistInitFinish;
         private bool PlayMediaFromList;
 
         public bool LibraryGridVisibility;
