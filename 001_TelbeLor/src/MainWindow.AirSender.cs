@@ -743,7 +743,7 @@ namespace TelbeLor
             this.Top = top;
             this.Width = Cwidth;
             this.Height = Cheight;
-            SetControlWindowPostion();
+            SetControlWindowPosition();
         }
         private IntPtr WmNCHitTest(System.IntPtr lParam, ref bool handled)//左上13 右上14 左下16 右下17 左10 右11 上12 下15
         {
@@ -825,7 +825,7 @@ namespace TelbeLor
                             Height = screen.Bounds.Height;
                         }
                         SetDefaultPosition();//分辨率改变可能会改变屏幕的宽度，高度，位置
-                        SetControlWindowPostion();
+                        SetControlWindowPosition();
                         if (this.Visibility == Visibility.Visible)
                         {
                             //分辨率扰乱了播放窗口的上下层关系，如果简单的重置top属性会黑屏遮盖控制窗口

@@ -456,7 +456,7 @@ namespace TelbeLor
         /// </summary>
         private void MainInitUI()
         {
-            SetControlWindowPostion();
+            SetControlWindowPosition();
 
             BringToFront(MainGrid);
         }
@@ -467,7 +467,7 @@ namespace TelbeLor
         private void MainVlcPlayingUI()
         {
             BringToFront(VlcVideoGrid);
-            SetControlWindowPostion();
+            SetControlWindowPosition();
         }
 
         /// <summary>
@@ -476,7 +476,7 @@ namespace TelbeLor
         private void MainVlcAudioPlayingUI()
         {
             BringToFront(VlcAudioGrid);
-            SetControlWindowPostion();
+            SetControlWindowPosition();
             // The default view is shown only when the library is closed, so an open library stays
             // in front.
             if (!LibraryGridVisibility)
@@ -487,7 +487,7 @@ namespace TelbeLor
 
         private void MainAirSenderUI()
         {
-            SetControlWindowPostion();
+            SetControlWindowPosition();
             BringToFront(AirSenderGrid);
             ShowDefaultUI();
         }
@@ -679,7 +679,7 @@ namespace TelbeLor
         /// <summary>
         /// 设置控制窗口的位置
         /// </summary>
-        public void SetControlWindowPostion()
+        public void SetControlWindowPosition()
         {
             if (WindowState != WindowState.Minimized && ControlWin != null)
             {

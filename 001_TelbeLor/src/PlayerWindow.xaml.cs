@@ -2363,7 +2363,7 @@ namespace TelbeLor
 
                 MeidaInitFinsh = false;
 
-                mainWin.SetControlWindowPostion();
+                mainWin.SetControlWindowPosition();
 
                 ResetComponentsState();
 
