@@ -166,10 +166,10 @@ namespace TelbeLor
         }
         private void InitAirSenderTimer()
         {
-            airpSenderTimer = new DispatcherTimer();
-            airpSenderTimer.Interval = TimeSpan.FromSeconds(1);
-            airpSenderTimer.Tick += new EventHandler(airSenderTimer_Tick);
-            airpSenderTimer.IsEnabled = false;
+            airSenderTimer = new DispatcherTimer();
+            airSenderTimer.Interval = TimeSpan.FromSeconds(1);
+            airSenderTimer.Tick += new EventHandler(airSenderTimer_Tick);
+            airSenderTimer.IsEnabled = false;
         }
         private void airSenderTimer_Tick(object sender, EventArgs e)
         {
@@ -273,7 +273,7 @@ namespace TelbeLor
                 {
                     case ClientEventType.CE_STATUS_BUFFERING:
                         {
-                            airpSenderTimer.IsEnabled = true;
+                            airSenderTimer.IsEnabled = true;
                             ControlWin.PlayButton.Style = (Style)this.FindResource("Pause_Button_Style");
                             this.PlayingWindowType = PublicStaticParams.PlayingWindowTypeEnum.AirSender;
                             break;
@@ -289,7 +289,7 @@ namespace TelbeLor
                             // came from the list and the list mode is not Default. Otherwise the
                             // window type falls back to Default if it was AirSender.
                             StopByUser = true;
-                            airpSenderTimer.IsEnabled = false;
+                            airSenderTimer.IsEnabled = false;
                             AirplayingPathList.Clear();
                             if (PublicStaticParams.PlaylistModeType != PublicStaticParams.EnumLoopType.Default && PlayMediaFromList)
                             {
@@ -626,11 +626,11 @@ namespace TelbeLor
             try
             {
                 // Does nothing before the sender and its timer exist. Exceptions are ignored.
-                if (airpSenderTimer == null || m_sender == null)
+                if (airSenderTimer == null || m_sender == null)
                 {
                     return;
                 }
-                airpSenderTimer.IsEnabled = false;
+                airSenderTimer.IsEnabled = false;
                 AirplayingPathList.Clear();
                 // Only m_sender.Stop runs off the UI thread. The timer and the path list are reset
                 // first, on the caller's thread.

@@ -94,7 +94,7 @@ namespace TelbeLor
 
         private DispatcherTimer airplayiTimer;
         private Sender m_sender;
-        private DispatcherTimer airpSenderTimer;
+        private DispatcherTimer airSenderTimer;
         private System.Threading.Thread airSenderStopThread;
         private DispatcherTimer audioSenderTimer;
         private int LastWidth;
