@@ -175,19 +175,19 @@ namespace TelbeLor
         {
             try
             {
-                double duraion = 0;
+                double duration = 0;
                 double current = 0;
-                m_sender.GetPosition(ref current, ref duraion);
+                m_sender.GetPosition(ref current, ref duration);
                 // GetPosition returns seconds.
                 ControlWin.currentLength.Text = TimeSpan.FromSeconds(current).ToString("hh\\:mm\\:ss");
-                ControlWin.totalLength.Text = TimeSpan.FromSeconds(duraion).ToString("hh\\:mm\\:ss");
+                ControlWin.totalLength.Text = TimeSpan.FromSeconds(duration).ToString("hh\\:mm\\:ss");
                 // The slider moves only when a duration is known. A current of 30 and a duration
                 // of 120 on a 0–1000 slider gives 250.
-                if (duraion > 0)
+                if (duration > 0)
                 {
                     ControlWin.playProgressSlider.Value =
                         (ControlWin.playProgressSlider.Maximum - ControlWin.playProgressSlider.Minimum) *
-                        (current / duraion);
+                        (current / duration);
                     
                 }
             }
