@@ -1011,10 +1011,10 @@ namespace TelbeLor
 
                 // The download window's Topmost is bound to this window, so it follows the main
                 // window's topmost setting.
-                System.Windows.Data.Binding topmostBingding = new System.Windows.Data.Binding();
-                topmostBingding.Source = this;
-                topmostBingding.Path = new PropertyPath(Window.TopmostProperty);
-                DownloadWindow.SetBinding(Window.TopmostProperty, topmostBingding);
+                System.Windows.Data.Binding topmostBinding = new System.Windows.Data.Binding();
+                topmostBinding.Source = this;
+                topmostBinding.Path = new PropertyPath(Window.TopmostProperty);
+                DownloadWindow.SetBinding(Window.TopmostProperty, topmostBinding);
 
                 DownloadWindow.StartDownload();
                 DownloadWindow.Show();
