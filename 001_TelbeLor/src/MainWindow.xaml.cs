@@ -49,7 +49,7 @@ namespace TelbeLor
         private List<YDThreading> YDThreadingDownloadingList;
         private List<YDThreadingWaiting> YDThreadingWaitingList;
 
-        private object SycObject = new Object();
+        private object SyncObject = new Object();
 
         private bool NeedChangeToDefaultUI = true;
         private volatile bool PlaylistInitFinish;
