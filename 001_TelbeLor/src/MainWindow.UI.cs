@@ -700,7 +700,7 @@ namespace TelbeLor
         /// 判断视频列表滚动条是否到底部
         /// </summary>
         /// <returns></returns>
-        public bool IsScrListVerticalScrollBarAtButtom()
+        public bool IsScrListVerticalScrollBarAtBottom()
         {
             bool resultValue = false;
 

@@ -881,7 +881,7 @@ namespace TelbeLor.style
             }
         }
 
-        private bool IsScrListVerticalScrollBarAtButtom()
+        private bool IsScrListVerticalScrollBarAtBottom()
         {
             bool result = false;
             double verticalOffSet = ParentSViewer.VerticalOffset;
@@ -919,7 +919,7 @@ namespace TelbeLor.style
         private void ScrollViewer_ScrollChanged(object sender, ScrollChangedEventArgs e)
         {
             // Each time the viewer reaches the bottom, one more viewport of rows is added.
-            if (IsScrListVerticalScrollBarAtButtom())
+            if (IsScrListVerticalScrollBarAtBottom())
             {
                 DisplayItemNumberNext();
                 DisplayItemsChildren();

@@ -325,7 +325,7 @@ namespace TelbeLor.style
         /// <returns>
         /// Returns <c>true</c> if the Scrollbar is enabled and at bottom; otherwise, <c>false</c>.
         /// </returns>
-        private bool IsScrListVerticalScrollBarAtButtom()
+        private bool IsScrListVerticalScrollBarAtBottom()
         {
             //EnumListStyle.Block时ListItemThumb较为复杂，ScrollBar显示比较和谐
             bool isAtBottom = false;
@@ -366,7 +366,7 @@ namespace TelbeLor.style
         {
             // Adding children grows ExtentHeight and moves the view off the bottom, so each
             // arrival at the bottom adds one step.
-            if (IsScrListVerticalScrollBarAtButtom())
+            if (IsScrListVerticalScrollBarAtBottom())
             {
                 DisplayItemNumberNext();
                 DisplayItemsChildren();
