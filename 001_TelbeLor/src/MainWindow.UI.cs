@@ -739,7 +739,7 @@ namespace TelbeLor
         /// 判断音乐滚动条是否到底部
         /// </summary>
         /// <returns></returns>
-        public bool IsMusicListVerticalScrollBarAtButtom()
+        public bool IsMusicListVerticalScrollBarAtBottom()
         {
             bool resultValue = false;
 
