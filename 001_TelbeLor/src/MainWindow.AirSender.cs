@@ -26,7 +26,7 @@ namespace TelbeLor
     /// </summary>
     public partial class MainWindow : Window
     {
-        private void vlcPlayer_AudioNextBtnClic(object sender, RoutedEventArgs e)
+        private void vlcPlayer_AudioNextBtnClick(object sender, RoutedEventArgs e)
         {
             airPlay.SendAudioCmd(DacpCmd.CtrlInt_ScrubFF);
         }

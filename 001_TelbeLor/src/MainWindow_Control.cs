@@ -36,7 +36,7 @@ namespace TelbeLor
             ControlWin.computerMenu.Click += new RoutedEventHandler(AirSender_MenuClick);
             ControlWin.AirplayMusicStopButton .Click += new RoutedEventHandler(VlcAirplayStop_Click);
             ControlWin.AirplayMusicPreviousButton.Click += new RoutedEventHandler(vlcPlayer_AudioPreviousBtnClick);
-            ControlWin.AirplayMusicNextButton.Click += new RoutedEventHandler(vlcPlayer_AudioNextBtnClic);
+            ControlWin.AirplayMusicNextButton.Click += new RoutedEventHandler(vlcPlayer_AudioNextBtnClick);
             ControlWin.airplayitVolumeMuteBtn.Click += new RoutedEventHandler(airplayitVolumeMuteBtn_Click);
             ControlWin.airplayitvolumeBtn.Click += new RoutedEventHandler(airplayitvolumeBtn_Click);
             ControlWin.AirplayitButton.Click += (x, y) =>
