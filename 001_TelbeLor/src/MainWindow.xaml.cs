@@ -451,8 +451,8 @@ namespace TelbeLor
             if (!LibraryGridVisibility)
             {
                 Screen screen = System.Windows.Forms.Screen.FromHandle(Handle);
-                double mediaheight;
-                double mediawidth;
+                double top;
+                double left;
                 if (PublicStaticParams.WinSizeStyle == PublicStaticParams.WindowSizeStyle.FullScreen)
                 {
 
@@ -467,20 +467,20 @@ namespace TelbeLor
                     // monitor that holds Handle. The area is scaled by DpiX and DpiY first. With a
                     // working area of 0,0,1920x1040, a factor of 1 and an initial size of 800x600,
                     // Left becomes 560 and Top becomes 220.
-                    mediaheight = y + (dy - PublicStaticParams.InitWindowHeight) / 2;
-                    mediawidth = x + (dx - PublicStaticParams.InitWindowWidth) / 2;
+                    top = y + (dy - PublicStaticParams.InitWindowHeight) / 2;
+                    left = x + (dx - PublicStaticParams.InitWindowWidth) / 2;
                 }
                 else
                 {
                     // Keeps the current centre. With Left 100, Width 1200 and an initial width of
-                    // 800, the new Left is 300. mediawidth and mediaheight hold the new Left and
+                    // 800, the new Left is 300. left and top hold the new Left and
                     // Top, not a size.
-                    mediawidth = Left + (this.Width - PublicStaticParams.InitWindowWidth) / 2;
-                    mediaheight = Top + (this.Height - PublicStaticParams.InitWindowHeight) / 2;
+                    left = Left + (this.Width - PublicStaticParams.InitWindowWidth) / 2;
+                    top = Top + (this.Height - PublicStaticParams.InitWindowHeight) / 2;
                 }
 
-                this.Left = mediawidth;
-                this.Top = mediaheight;
+                this.Left = left;
+                this.Top = top;
                 this.Width = PublicStaticParams.InitWindowWidth;
                 this.Height = PublicStaticParams.InitWindowHeight;
             }
