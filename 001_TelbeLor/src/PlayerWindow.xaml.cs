@@ -62,7 +62,7 @@ namespace TelbeLor
         /// that rebuilds the track menus once and sets it again, so the rebuild does not repeat on
         /// every position tick.
         /// </summary>
-        private bool MeidaInitFinsh;
+        private bool MediaInitFinish;
 
         private bool IsAutoStart;
 
@@ -2361,7 +2361,7 @@ namespace TelbeLor
                 mainWin.MediaWidth = 0;
                 mainWin.MediaHeight = 0;
 
-                MeidaInitFinsh = false;
+                MediaInitFinish = false;
 
                 mainWin.SetControlWindowPosition();
 
@@ -2374,7 +2374,7 @@ namespace TelbeLor
 
         private void Events_DurationChanged(object sender, MediaDurationChange e)
         {
-            MeidaInitFinsh = false;          
+            MediaInitFinish = false;          
         }
 
         /// <summary>
@@ -2385,7 +2385,7 @@ namespace TelbeLor
         {
             mainWin.MediaWidth = 0;
             mainWin.MediaHeight = 0;
-            MeidaInitFinsh = false;
+            MediaInitFinish = false;
         }
 
         /// <summary>
@@ -2443,12 +2443,12 @@ namespace TelbeLor
         /// </summary>
         private void Events_PlayerPositionChanged(object sender, MediaPlayerPositionChanged e)
         {
-            if (MeidaInitFinsh)
+            if (MediaInitFinish)
             {
                 return;
             }
 
-            MeidaInitFinsh = true;
+            MediaInitFinish = true;
 
             this.Dispatcher.BeginInvoke(new Action(() =>
             {
@@ -2574,7 +2574,7 @@ namespace TelbeLor
                 // buttons are enabled.
                 mainWin.TrackPanel.Margin = barr.Count() > 0 ? new Thickness(109, 0, 0, 0) : new Thickness(20, 0, 0, 0);
 
-                MeidaInitFinsh = true;
+                MediaInitFinish = true;
             }));
         }
 
