@@ -1206,7 +1206,7 @@ namespace TelbeLor
         /// Radio-style checking. Only the child whose TabIndex equals the given value is checked.
         /// Every child must be a MenuItem, because the hard cast throws on a Separator.
         /// </summary>
-        private void SetMenutCheckState(MenuItem source, int tabindex)
+        private void SetMenuCheckState(MenuItem source, int tabindex)
         {
             for (int i = 0; i < source.Items.Count; i++)
             {
@@ -1323,7 +1323,7 @@ namespace TelbeLor
                         vlcPlayer.SetDeinterlace(DeinterlaceMode.Yadif2x);
                         break;
                 }
-                SetMenutCheckState(deinterlaceMenu, mitem.TabIndex);
+                SetMenuCheckState(deinterlaceMenu, mitem.TabIndex);
             }
         }
 
@@ -1481,7 +1481,7 @@ namespace TelbeLor
                 }
             }
 
-            SetMenutCheckState(cropMenu, mitem.TabIndex);
+            SetMenuCheckState(cropMenu, mitem.TabIndex);
         }
 
         /// <summary>
@@ -1501,7 +1501,7 @@ namespace TelbeLor
                 {
                     vlcPlayer.SetChannel(mitem.TabIndex);
                 }
-                SetMenutCheckState(channelsMenu, mitem.TabIndex);
+                SetMenuCheckState(channelsMenu, mitem.TabIndex);
             }
         }
             
@@ -1688,7 +1688,7 @@ namespace TelbeLor
             if (mitem != null)
             {
                 vlcPlayer.m_player.Equalizer(mitem.Tag.ToString());
-                SetMenutCheckState(audioequalizerMenu, mitem.TabIndex);
+                SetMenuCheckState(audioequalizerMenu, mitem.TabIndex);
             }
         }
         #endregion
@@ -1823,7 +1823,7 @@ namespace TelbeLor
                         break;
                 }
 
-                SetMenutCheckState(stayontopMenu, mitem.TabIndex);
+                SetMenuCheckState(stayontopMenu, mitem.TabIndex);
 
                 InitStayonTopMost();
             }
