@@ -615,7 +615,7 @@ namespace TelbeLor
             fileMenu.Click += new RoutedEventHandler(openvideoMenu_Click);
             openvideoMenu.Click += new RoutedEventHandler(openvideoMenu_Click);
             opentsMenu.Click += new RoutedEventHandler(opentsMenu_Click);
-            openmusicMenu.Click += new RoutedEventHandler(openmsuicMenu_Click);
+            openmusicMenu.Click += new RoutedEventHandler(openmusicMenu_Click);
             opendvdMenu.Click += new RoutedEventHandler(opendvdMenu_Click);
             openrecentMenu.Click += new RoutedEventHandler(openrecentMenu_Click);
             clearMenu.Click += new RoutedEventHandler(clearMenu_Click);
@@ -710,7 +710,7 @@ namespace TelbeLor
             //-----------
             mainWin.openvideoMenu.Click += new RoutedEventHandler(openvideoMenu_Click);
             mainWin.opentsMenu.Click += new RoutedEventHandler(opentsMenu_Click);
-            mainWin.openmusicMenu.Click += new RoutedEventHandler(openmsuicMenu_Click);
+            mainWin.openmusicMenu.Click += new RoutedEventHandler(openmusicMenu_Click);
             mainWin.opendvdMenu.Click += new RoutedEventHandler(opendvdMenu_Click);
             mainWin.openrecentMenu.Click += new RoutedEventHandler(openrecentMenu_Click);
 
@@ -996,7 +996,7 @@ namespace TelbeLor
                 }
                 else if (e.KeyData == Keys.M)
                 {
-                    openmsuicMenu_Click(sender, null);
+                    openmusicMenu_Click(sender, null);
                 }
                 else if (e.KeyData == Keys.D)
                 {
@@ -1237,7 +1237,7 @@ namespace TelbeLor
             mainWin.VIDEO_TS_Click(sender, e);
         }
 
-        private void openmsuicMenu_Click(object sender, RoutedEventArgs e)
+        private void openmusicMenu_Click(object sender, RoutedEventArgs e)
         {
             mainWin.MusicBtn_Click(sender, e);
         }
