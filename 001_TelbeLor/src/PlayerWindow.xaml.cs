@@ -1834,7 +1834,7 @@ namespace TelbeLor
             mainWin.FullScreen();
         }
 
-        private void SceenShotThread(string path)
+        private void ScreenShotThread(string path)
         {
             vlcPlayer.SnapShot(path);
         }
@@ -1847,7 +1847,7 @@ namespace TelbeLor
         {
             string strPath = string.Format(@"{0}\{1}.png", xmlInstance.ScreenShotPath, DateTime.Now.ToString("yyyyMMddHHmmssfff"));
 
-            Thread screenShotThreadDelegate = new System.Threading.Thread(new ThreadStart(() => { SceenShotThread(strPath); }));
+            Thread screenShotThreadDelegate = new System.Threading.Thread(new ThreadStart(() => { ScreenShotThread(strPath); }));
 
             screenShotThreadDelegate.Start();
         }
