@@ -656,7 +656,7 @@ namespace TelbeLor
             default54CropMenu.Click += new RoutedEventHandler(CropClick);
             default11CropMenu.Click += new RoutedEventHandler(CropClick);
 
-            videoequalizerMenu.Click += new RoutedEventHandler(VideoeQualizerClick);
+            videoequalizerMenu.Click += new RoutedEventHandler(VideoEqualizerClick);
 
             //Audio
             defaultmodeMenu.Click += new RoutedEventHandler(StereoModeClick);
@@ -1669,7 +1669,7 @@ namespace TelbeLor
             Close();
         }
 
-        private void VideoeQualizerClick(object sender, RoutedEventArgs e)
+        private void VideoEqualizerClick(object sender, RoutedEventArgs e)
         {
             VideoEqualizerWindow veqw = new VideoEqualizerWindow();
             veqw.Owner = this;
