@@ -187,8 +187,8 @@ namespace TelbeLor
                 settingsItem.Click += new EventHandler((object param0, EventArgs param1) => { settingsMenu_Click(null, null); });
                 contextMenu.Items.Add(settingsItem);
 
-                ToolStripSeparator sptteadItem = new ToolStripSeparator();
-                contextMenu.Items.Add(sptteadItem);
+                ToolStripSeparator separatorItem = new ToolStripSeparator();
+                contextMenu.Items.Add(separatorItem);
 
                 ToolStripMenuItem exitItem = new ToolStripMenuItem();
                 exitItem.Text = PublicStaticParams.FindSourceValue("Exit_Text");  //Exit
