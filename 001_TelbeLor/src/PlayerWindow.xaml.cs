@@ -2578,7 +2578,7 @@ namespace TelbeLor
             }));
         }
 
-        private void Events_PlayerPlaying(object sendder, EventArgs e)
+        private void Events_PlayerPlaying(object sender, EventArgs e)
         {
             // Play menu items are enabled only while something is playing.
             this.Dispatcher.BeginInvoke(new Action(() =>
