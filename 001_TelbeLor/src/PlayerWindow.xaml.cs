@@ -1567,13 +1567,13 @@ namespace TelbeLor
             // before the first file.
             if (openrecentMenu.Items.Count == 1)
             {
-                Separator sepator = new Separator();
-                sepator.Style = this.FindResource("MenuItemSeparatorStyle") as Style;
-                openrecentMenu.Items.Insert(0, sepator);
+                Separator separator = new Separator();
+                separator.Style = this.FindResource("MenuItemSeparatorStyle") as Style;
+                openrecentMenu.Items.Insert(0, separator);
 
-                Separator sepator1 = new Separator();
-                sepator1.Style = this.FindResource("MenuItemSeparatorStyle") as Style;
-                mainWin.openrecentMenu.Items.Insert(0, sepator1);
+                Separator separator1 = new Separator();
+                separator1.Style = this.FindResource("MenuItemSeparatorStyle") as Style;
+                mainWin.openrecentMenu.Items.Insert(0, separator1);
             }
 
             // The loop stops before the separator and Clear List. A path already listed is removed
@@ -1740,9 +1740,9 @@ namespace TelbeLor
                     // new separator below it. Otherwise it goes just before that separator.
                     if (mainWin.SubtitleMenu.Items.Count == 1)
                     {
-                        Separator sepator = new Separator();
-                        sepator.Style = this.FindResource("MenuItemSeparatorStyle") as Style;
-                        mainWin.SubtitleMenu.Items.Insert(0, sepator);
+                        Separator separator = new Separator();
+                        separator.Style = this.FindResource("MenuItemSeparatorStyle") as Style;
+                        mainWin.SubtitleMenu.Items.Insert(0, separator);
                         mainWin.SubtitleMenu.Items.Insert(0, menuItemEx1);
                     }
                     else
@@ -2220,9 +2220,9 @@ namespace TelbeLor
             {
                 if (mainWin.SubtitleMenu.Items.Count > 0)
                 {
-                    Separator sepator = new Separator();
-                    sepator.Style = this.FindResource("MenuItemSeparatorStyle") as Style;
-                    mainWin.SubtitleMenu.Items.Add(sepator);
+                    Separator separator = new Separator();
+                    separator.Style = this.FindResource("MenuItemSeparatorStyle") as Style;
+                    mainWin.SubtitleMenu.Items.Add(separator);
                 }
                 MenuItem menuItem = new MenuItem();
                 menuItem.Header = PublicStaticParams.FindSourceValue("Load_Subtitles_Text");    //"Load subtitle file...";
