@@ -1188,7 +1188,7 @@ namespace TelbeLor
                                 this.Visibility = System.Windows.Visibility.Visible;
                                 mainWin.Visibility = System.Windows.Visibility.Visible;
                                 IntPtr hwndPtr = new WindowInteropHelper(mainWin).Handle;
-                                global.Win32.ShowWindow(hwndPtr, 9);
+                                global.Win32.ShowWindow(hwndPtr, (int)global.Win32.EnumShowStyle.SW_RESTORE);
                                 global.Win32.SwitchToThisWindow(hwndPtr, true);
                             }   
                         }
