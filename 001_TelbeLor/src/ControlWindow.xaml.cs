@@ -158,13 +158,13 @@ namespace TelbeLor
                         // The slider runs from 0 to 1 in the XAML, so this is the target time. For
                         // example, 600000 ms * 0.5 / 1 = 300000 ms. A seek happens only when the
                         // target is more than 2000 ms from currentTime.
-                        double vlueTime = mediaSize * playProgressSlider.Value / (playProgressSlider.Maximum - playProgressSlider.Minimum);
-                        double goTime = Math.Abs(vlueTime - currentTime);
+                        double valueTime = mediaSize * playProgressSlider.Value / (playProgressSlider.Maximum - playProgressSlider.Minimum);
+                        double goTime = Math.Abs(valueTime - currentTime);
                         if (goTime > 2000)
                         {
                             // Substring(0, 8) keeps hh:mm:ss. For example, 00:05:00.5000000
                             // becomes 00:05:00.
-                            currentLength.Text = TimeSpan.FromMilliseconds(vlueTime).ToString().Substring(0, 8);
+                            currentLength.Text = TimeSpan.FromMilliseconds(valueTime).ToString().Substring(0, 8);
                             // Passes the raw slider value. This equals the fraction only while
                             // Minimum is 0 and Maximum is 1.
                             vlcPlayer.SetPosition((float)playProgressSlider.Value);
