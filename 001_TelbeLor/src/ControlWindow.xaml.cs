@@ -383,13 +383,13 @@ namespace TelbeLor
                         double ownerTop = Owner.Top / PublicStaticParams.DpiY;
 
                         double titleHeight = PublicStaticParams.TitleWindowHeight / PublicStaticParams.DpiY;
-                        double wdithActual = this.Width / PublicStaticParams.DpiX;
+                        double widthActual = this.Width / PublicStaticParams.DpiX;
                         double heightActual = this.Height / PublicStaticParams.DpiY;
 
                         // Clamps x to the range from ownerLeft to ownerLeft + ownerWidth −
                         // barWidth.
-                        windowPos.x = windowPos.x < (int)ownerLeft ? (int)ownerLeft : ((windowPos.x + wdithActual) > (ownerLeft + ownerActualWidth) ?
-                            (int)(ownerLeft + ownerActualWidth - wdithActual) : windowPos.x);
+                        windowPos.x = windowPos.x < (int)ownerLeft ? (int)ownerLeft : ((windowPos.x + widthActual) > (ownerLeft + ownerActualWidth) ?
+                            (int)(ownerLeft + ownerActualWidth - widthActual) : windowPos.x);
 
                         // Clamps y between the owner's top plus the title height and the owner's
                         // bottom minus the bar height.
