@@ -30,7 +30,7 @@ namespace TelbeLor
         private double OwnerLeft = 0;
 
         private long currentTime = 0; //记录当前时间
-        private long mediaSize = 0;
+        private long mediaDuration = 0;
 
         /// <summary>
         /// Set on the UI thread by the slider drag events. Read in the player's position callback,
@@ -151,14 +151,14 @@ namespace TelbeLor
                 }
 
                 //设置播放时间
-                if (mediaSize > 0) //已知
+                if (mediaDuration > 0) //已知
                 {
                     if (vlcPlayer.PlayingState == Declarations.MediaState.Paused || vlcPlayer.PlayingState == Declarations.MediaState.Playing)
                     {
                         // The slider runs from 0 to 1 in the XAML, so this is the target time. For
                         // example, 600000 ms * 0.5 / 1 = 300000 ms. A seek happens only when the
                         // target is more than 2000 ms from currentTime.
-                        double valueTime = mediaSize * playProgressSlider.Value / (playProgressSlider.Maximum - playProgressSlider.Minimum);
+                        double valueTime = mediaDuration * playProgressSlider.Value / (playProgressSlider.Maximum - playProgressSlider.Minimum);
                         double goTime = Math.Abs(valueTime - currentTime);
                         if (goTime > 2000)
                         {
@@ -211,7 +211,7 @@ namespace TelbeLor
             {
                 totalLength.Text = TimeSpan.FromMilliseconds(e.NewDuration).ToString().Substring(0, 8);
                 // Once the duration is positive, MouseMove switches to the thresholded seek path.
-                mediaSize = e.NewDuration;
+                mediaDuration = e.NewDuration;
             }));
         }
 
