@@ -1541,10 +1541,10 @@ namespace TelbeLor
 
             if (mainWin.PlayingWindowType == PublicStaticParams.PlayingWindowTypeEnum.Local_Audio || mainWin.PlayingWindowType == PublicStaticParams.PlayingWindowTypeEnum.Local_Video || mainWin.PlayingWindowType == PublicStaticParams.PlayingWindowTypeEnum.Default)
             {
-                int count = xmlInstance.RecentFileList.IndexOf(path);
-                if (count >= 0)
+                int index = xmlInstance.RecentFileList.IndexOf(path);
+                if (index >= 0)
                 {
-                    xmlInstance.RecentFileList.RemoveAt(count);
+                    xmlInstance.RecentFileList.RemoveAt(index);
                 }
 
                 if (xmlInstance.RecentFileList.Count >= PublicStaticParams.RecentFileCount)
