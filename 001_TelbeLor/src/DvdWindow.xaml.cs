@@ -32,15 +32,15 @@ namespace TelbeLor
         {
             try
             {
-                DriveInfo[] ss = DriveInfo.GetDrives();
-                foreach (DriveInfo first in ss)
+                DriveInfo[] drives = DriveInfo.GetDrives();
+                foreach (DriveInfo drive in drives)
                 {
                     // IsReady skips drives with no disc. VolumeLabel throws on a drive that is not
                     // ready.
-                    if ((first.DriveType == DriveType.CDRom) && first.IsReady) //CD-ROM
+                    if ((drive.DriveType == DriveType.CDRom) && drive.IsReady) //CD-ROM
                     {
                         // The item text is the drive root followed by the volume label.
-                        dvdCombox.Items.Add(string.Format("{0}{1}", first.Name, first.VolumeLabel));
+                        dvdCombox.Items.Add(string.Format("{0}{1}", drive.Name, drive.VolumeLabel));
                     }
                 }
             }
