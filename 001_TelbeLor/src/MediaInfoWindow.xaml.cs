@@ -37,9 +37,9 @@ namespace TelbeLor
                     WhereText.Text = vp.m_media.Input;
                     tracks = vp.m_media.TracksInfoEx;
 
-                    int videotrack = 0; ;
-                    int audiotrack = 0; ;
-                    int subtitletrack = 0; ;
+                    int videotrack = 0;
+                    int audiotrack = 0;
+                    int subtitletrack = 0;
 
                     // All rows share the single cell of InfoPanel and are stacked only by their
                     // top margin. For example, with 1 video, 2 audio and 1 subtitle track, the
