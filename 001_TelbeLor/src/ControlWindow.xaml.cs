@@ -45,7 +45,7 @@ namespace TelbeLor
         /// Holds the last TimeChanged value in milliseconds. Zero means no playback time has
         /// arrived since the last reset, and CheckPlayFileFailed treats that as a failure.
         /// </summary>
-        private Int64 PlayingSec = 0;
+        private Int64 PlayingTime = 0;
 
         public ControlWindow()
         {
@@ -199,7 +199,7 @@ namespace TelbeLor
         {
             Dispatcher.BeginInvoke(new Action(() =>
             {
-                PlayingSec = e.NewTime;
+                PlayingTime = e.NewTime;
                 currentTime = e.NewTime;
                 currentLength.Text = TimeSpan.FromMilliseconds(e.NewTime).ToString().Substring(0, 8);
             }));
@@ -300,7 +300,7 @@ namespace TelbeLor
         {
             // Cleared so time from the previous media does not hide a failure of the one now
             // opening.
-            PlayingSec = 0;
+            PlayingTime = 0;
 
             if (null == failTimer)
             {
@@ -326,12 +326,12 @@ namespace TelbeLor
             // player callback.
             try
             {
-                if (PlayingSec <=0)
+                if (PlayingTime <=0)
                 {
                     Statistics.Instance.PlaybackFailed(GeneralDialog.GetVlcVersion()); //播放失败，反馈
                 }
 
-                PlayingSec = 0;
+                PlayingTime = 0;
             }
             catch (Exception ex) { }
         }
