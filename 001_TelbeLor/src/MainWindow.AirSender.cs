@@ -41,13 +41,13 @@ namespace TelbeLor
         {
             ControlWin.NormalGrid.Visibility = Visibility.Visible;
             ControlWin.AirplayMusicGrid.Visibility = Visibility.Hidden;
-            airplayiTimer.IsEnabled = false;
+            airplayitTimer.IsEnabled = false;
             AudioImage.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("../res/musicshot.png", UriKind.RelativeOrAbsolute));
             HostLabel.Text = "AirPlay";
             AirplayitMusicTitle.Text = string.Empty;
         }
         //播放进度计时器触发函数
-        private void airplayiTimer_Tick(object sender, EventArgs e)
+        private void airplayitTimer_Tick(object sender, EventArgs e)
         {
             try
             {

@@ -94,10 +94,10 @@ namespace TelbeLor
         {
             // The timer ticks once a second and is created stopped; AudioPlay starts it and
             // AudioPauseChange and AudioStart stop it.
-            airplayiTimer = new System.Windows.Threading.DispatcherTimer();
-            airplayiTimer.Interval = TimeSpan.FromSeconds(1);
-            airplayiTimer.Tick += new EventHandler(airplayiTimer_Tick);
-            airplayiTimer.IsEnabled = false;
+            airplayitTimer = new System.Windows.Threading.DispatcherTimer();
+            airplayitTimer.Interval = TimeSpan.FromSeconds(1);
+            airplayitTimer.Tick += new EventHandler(airplayitTimer_Tick);
+            airplayitTimer.IsEnabled = false;
         }
         
         /// <summary>
@@ -235,7 +235,7 @@ namespace TelbeLor
             }
             PublicStaticParams.AirPlayingType = PublicStaticParams.AirSenderPlayingType.audio;
             // This runs on the calling thread, without the dispatcher.
-            airplayiTimer.Stop();
+            airplayitTimer.Stop();
 
             Statistics.Instance.AirPlay(AirPlayType.audio);
         }
@@ -322,7 +322,7 @@ namespace TelbeLor
                 }
 
                 //设置ui
-                this.airplayiTimer.Start();
+                this.airplayitTimer.Start();
                 this.PlayingWindowType = PublicStaticParams.PlayingWindowTypeEnum.Airplay_Audio;
 
                 //Show main window
@@ -343,7 +343,7 @@ namespace TelbeLor
         /// </summary>
         private void AudioPauseChange()
         {
-            this.airplayiTimer.Stop();
+            this.airplayitTimer.Stop();
         }
 
         /// <summary>

@@ -92,7 +92,7 @@ namespace TelbeLor
 
         private bool IsYoutubeAudioList = false;
 
-        private DispatcherTimer airplayiTimer;
+        private DispatcherTimer airplayitTimer;
         private Sender m_sender;
         private DispatcherTimer airSenderTimer;
         private System.Threading.Thread airSenderStopThread;
