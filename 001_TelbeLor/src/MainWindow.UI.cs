@@ -208,15 +208,15 @@ namespace TelbeLor
                 {
                     if (Opacity > PublicStaticParams.TransparentWindowOpacity)
                     {
-                        // Each tick lowers the opacity by OpacityIncress. Once the value is
+                        // Each tick lowers the opacity by OpacityIncrease. Once the value is
                         // already below one step, it snaps to TransparentWindowOpacity instead of
                         // going lower.
-                        Opacity = Opacity < PublicStaticParams.OpacityIncress ? PublicStaticParams.TransparentWindowOpacity : Opacity - PublicStaticParams.OpacityIncress;
+                        Opacity = Opacity < PublicStaticParams.OpacityIncrease ? PublicStaticParams.TransparentWindowOpacity : Opacity - PublicStaticParams.OpacityIncrease;
                     }
 
                     if (ControlWin.Opacity > PublicStaticParams.TransparentWindowOpacity)
                     {
-                        ControlWin.Opacity = ControlWin.Opacity < PublicStaticParams.OpacityIncress ? PublicStaticParams.TransparentWindowOpacity : ControlWin.Opacity - PublicStaticParams.OpacityIncress;
+                        ControlWin.Opacity = ControlWin.Opacity < PublicStaticParams.OpacityIncrease ? PublicStaticParams.TransparentWindowOpacity : ControlWin.Opacity - PublicStaticParams.OpacityIncrease;
                     }
                     // The first fade step waits DtTimerInterval seconds; after that each step
                     // comes every 50 ms. Whatever restarts the timer must reset the interval, or

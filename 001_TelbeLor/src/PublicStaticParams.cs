@@ -20,7 +20,7 @@ namespace TelbeLor
         public static double TransparentWindowOpacity = 0.0; // 半透明程度
 
         public static double DtTimerInterval      = 2;
-        public static double OpacityIncress       = 0.2;
+        public static double OpacityIncrease      = 0.2;
         public static int    IpPort               = 8090;
         public const  int    WM_COPYDATA          = 0x004A; // 消息值。
 
