@@ -607,14 +607,14 @@ namespace TelbeLor
         #region 其他数据
 
         public static int MaxListLoadRecordCount = 10000;
-        public static int ListRecoredDisplayCount = 20;
-        public static int ThumbRecoredDisplayCount = 20;
-        public static int IncressRecordStepCount = 20;
+        public static int ListRecordDisplayCount = 20;
+        public static int ThumbRecordDisplayCount = 20;
+        public static int IncreaseRecordStepCount = 20;
 
         public static double ListItemThumbWidth = 120;
         public static double ListItemThumbHeight = 120;
         public static double ListItemInfoHeight = 130;
-        public static double ListStyleListhHeight = 94;
+        public static double ListStyleListHeight = 94;
         public static double ListMusicHeight = 30;
         public static double ListViewHeight = 35;
 

@@ -57,7 +57,7 @@ namespace TelbeLor.style
                 PlayerWrapPanel parent = Parent as PlayerWrapPanel;
                 if (parent != null)
                 {
-                    Height = PublicStaticParams.ListStyleListhHeight;
+                    Height = PublicStaticParams.ListStyleListHeight;
                     SetBinding(WidthProperty, new System.Windows.Data.Binding("Width")
                     {
                         Source = parent,

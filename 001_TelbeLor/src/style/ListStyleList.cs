@@ -78,7 +78,7 @@ namespace TelbeLor.style
 				{
 					// Row size only follows a PlayerWrapPanel parent. The height is fixed and the
 					// width is bound one-way to the panel's width.
-					base.Height = PublicStaticParams.ListStyleListhHeight;
+					base.Height = PublicStaticParams.ListStyleListHeight;
 					SetBinding(WidthProperty, new Binding("Width")
 					{
 						Source = playerWrapPanel,

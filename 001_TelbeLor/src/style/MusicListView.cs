@@ -982,9 +982,9 @@ namespace TelbeLor.style
             double viewportHeight = ParentSViewer.ViewportHeight;
             // Ceiling division, so a partly visible last row still counts: 410 / 40 gives 11 and
             // 400 / 40 gives 10. A viewport of 0, as before the first layout, falls back to
-            // ListRecoredDisplayCount.
+            // ListRecordDisplayCount.
             int defaultDisplayItemNumber = (((int)viewportHeight) % ((int)PublicStaticParams.ListMusicHeight)) == 0 ? ((int)viewportHeight) / ((int)PublicStaticParams.ListMusicHeight) : ((int)viewportHeight) / ((int)PublicStaticParams.ListMusicHeight) + 1;
-            DisplayItemNumber = defaultDisplayItemNumber <= 0 ? PublicStaticParams.ListRecoredDisplayCount : defaultDisplayItemNumber;
+            DisplayItemNumber = defaultDisplayItemNumber <= 0 ? PublicStaticParams.ListRecordDisplayCount : defaultDisplayItemNumber;
         }
 
         protected override Size MeasureOverride(Size constraint)

@@ -303,11 +303,11 @@ namespace TelbeLor.style
                     }
                 }
                 // Asks the playlist for more when the children fall short by more than
-                // IncressRecordStepCount. Example: 20 children, a step of 10 and DisplayItemNumber
+                // IncreaseRecordStepCount. Example: 20 children, a step of 10 and DisplayItemNumber
                 // 40 give 30 < 40, so Load(20, 30).
-                if (this.Children.Count + PublicStaticParams.IncressRecordStepCount < DisplayItemNumber)
+                if (this.Children.Count + PublicStaticParams.IncreaseRecordStepCount < DisplayItemNumber)
                 {
-                    ItemSource.Load(this.Children.Count, DisplayItemNumber - PublicStaticParams.IncressRecordStepCount);
+                    ItemSource.Load(this.Children.Count, DisplayItemNumber - PublicStaticParams.IncreaseRecordStepCount);
                 }
                 if (SelectedChildrenCountChange != null)
                 {
@@ -1277,7 +1277,7 @@ namespace TelbeLor.style
                 double mainheight = ParentSViewer.ActualHeight;
                 // Rows that fit the visible height, truncated. Example: 500 high with rows 40 high
                 // adds 12 items; a height below one row adds none.
-                int visibleRows = (int)(mainheight/PublicStaticParams.ListStyleListhHeight);
+                int visibleRows = (int)(mainheight/PublicStaticParams.ListStyleListHeight);
                 DisplayItemNumber = (DisplayItemNumber + visibleRows);
                 if (DisplayItemNumber > ItemSource.Count) { DisplayItemNumber = ItemSource.Count; }
             }
@@ -1328,8 +1328,8 @@ namespace TelbeLor.style
             {
                 //以ViewportHeight/ListStyleListhHeight得到的行数为基数显示条目
                 double viewHeight = ParentSViewer.ViewportHeight;//Scroller Top定位点边界距离垂直方向ScrollViewer底部边界的距离                                              
-                int thumbRow = ((int)viewHeight % (int)PublicStaticParams.ListStyleListhHeight) == 0 ? 
-                        ((int)viewHeight / (int)PublicStaticParams.ListStyleListhHeight) : ((int)viewHeight / (int)PublicStaticParams.ListStyleListhHeight + 1);
+                int thumbRow = ((int)viewHeight % (int)PublicStaticParams.ListStyleListHeight) == 0 ? 
+                        ((int)viewHeight / (int)PublicStaticParams.ListStyleListHeight) : ((int)viewHeight / (int)PublicStaticParams.ListStyleListHeight + 1);
                 // List mode takes the largest of the children already present, the current
                 // DisplayItemNumber and the rows visible in the viewport, so this never lowers the
                 // count either.
@@ -1348,16 +1348,16 @@ namespace TelbeLor.style
             {
                 Columns = (int)(width / PublicStaticParams.ListItemThumbWidth);
                 int row = (((int)height % (int)PublicStaticParams.ListItemThumbHeight) == 0) ? ((int)height / (int)PublicStaticParams.ListItemThumbHeight) : ((int)height / (int)PublicStaticParams.ListItemThumbHeight + 1);
-                // A product of zero or less falls back to ThumbRecoredDisplayCount. This happens
+                // A product of zero or less falls back to ThumbRecordDisplayCount. This happens
                 // with a width below one thumb (0 columns) or a viewport not measured yet (0
                 // rows).
-                DisplayItemNumber = ((Columns * row) <= 0) ? PublicStaticParams.ThumbRecoredDisplayCount : (Columns * row);
+                DisplayItemNumber = ((Columns * row) <= 0) ? PublicStaticParams.ThumbRecordDisplayCount : (Columns * row);
             }
             else
             {
-                int row = (((int)height % (int)PublicStaticParams.ListStyleListhHeight) == 0) ? ((int)height / (int)PublicStaticParams.ListStyleListhHeight) : ((int)height / (int)PublicStaticParams.ListStyleListhHeight + 1);
-                // Same fallback for rows: a zero viewport height uses ListRecoredDisplayCount.
-                DisplayItemNumber = (row <= 0) ? PublicStaticParams.ListRecoredDisplayCount : row;
+                int row = (((int)height % (int)PublicStaticParams.ListStyleListHeight) == 0) ? ((int)height / (int)PublicStaticParams.ListStyleListHeight) : ((int)height / (int)PublicStaticParams.ListStyleListHeight + 1);
+                // Same fallback for rows: a zero viewport height uses ListRecordDisplayCount.
+                DisplayItemNumber = (row <= 0) ? PublicStaticParams.ListRecordDisplayCount : row;
             }
         }
         #region MeasureOverride：父容器算出来子控件需要的大小或者查询子项的还需要的空间
@@ -1398,7 +1398,7 @@ namespace TelbeLor.style
             else
             {
                 Rows = InternalChildren.Count;
-                size.Height = Rows * PublicStaticParams.ListStyleListhHeight;
+                size.Height = Rows * PublicStaticParams.ListStyleListHeight;
             }
             return size;
         }
@@ -1423,8 +1423,8 @@ namespace TelbeLor.style
                     {
                         continue;
                     }
-                    child.Arrange(new Rect(0, yPos, finalSize.Width, PublicStaticParams.ListStyleListhHeight));
-                    yPos += PublicStaticParams.ListStyleListhHeight;
+                    child.Arrange(new Rect(0, yPos, finalSize.Width, PublicStaticParams.ListStyleListHeight));
+                    yPos += PublicStaticParams.ListStyleListHeight;
                 }
             }
             else
