@@ -163,7 +163,7 @@ namespace TelbeLor
 
                     // The output name is the sanitised title text in the download folder. An
                     // existing file gets a "(n)" suffix from RenameFile.
-                    string output = string.Format("{0}\\{1}", XmlInstance.DownloadVideoPath, PublicStaticParams.ReplaceCharctorText(downloadItem.TitleText.Text));
+                    string output = string.Format("{0}\\{1}", XmlInstance.DownloadVideoPath, PublicStaticParams.ReplaceCharacterText(downloadItem.TitleText.Text));
                     if (System.IO.File.Exists(output))
                     {
                         output = RenameFile(output);

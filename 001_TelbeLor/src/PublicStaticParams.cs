@@ -230,7 +230,7 @@ namespace TelbeLor
         /// Turns each of the nine characters Windows does not allow in file names into a space, so
         /// the length stays the same. A null source throws.
         /// </summary>
-        public static String ReplaceCharctorText(String source)
+        public static String ReplaceCharacterText(String source)
         {
             source = source.Replace('\\', ' ');
             source = source.Replace('/', ' ');
