@@ -40,9 +40,9 @@ namespace TelbeLor
                 string fileName = General.GetConfigPath() + "install.ini";
                 if (File.Exists(fileName))
                 {
-                    int nValue = 0,nValue1=0,nValue2=0;
-                    General.GetVersion(ref nValue, ref nValue1, ref nValue2);
-                    string sVersion = string.Format("{0}.{1}.{2}", nValue, nValue1, nValue2);
+                    int major = 0,minor=0,build=0;
+                    General.GetVersion(ref major, ref minor, ref build);
+                    string sVersion = string.Format("{0}.{1}.{2}", major, minor, build);
                     if (Account.Instance.NewUser)
                     {
                         Install(sVersion);
