@@ -86,11 +86,11 @@ namespace TelbeLor
             if (!string.IsNullOrEmpty(e.Data))
             {
                 //匹配时长
-                Regex regex1 = new Regex(@"Duration: (\d{2}):(\d{2}):(\d{2}).(\d{1,3}), start: [\d\.]{1,}, bitrate: \d+ kb/s");
+                Regex durationRegex = new Regex(@"Duration: (\d{2}):(\d{2}):(\d{2}).(\d{1,3}), start: [\d\.]{1,}, bitrate: \d+ kb/s");
                 //匹配时间
-                Regex regex2 = new Regex(@"size=\s*\d*\w*\s*time=(\d{2}):(\d{2}):(\d{2}).(\d{1,3}) bitrate= [\d\.]*\w*/\w*");
+                Regex timeRegex = new Regex(@"size=\s*\d*\w*\s*time=(\d{2}):(\d{2}):(\d{2}).(\d{1,3}) bitrate= [\d\.]*\w*/\w*");
                 // Progress lines are tried first, and only after a duration has been parsed.
-                Match matchText = regex2.Match(e.Data);
+                Match matchText = timeRegex.Match(e.Data);
                 if (MusicDuration > 0 && matchText.Success)
                 {
                     int hour = Convert.ToInt32(matchText.Groups[1].Value);
@@ -112,7 +112,7 @@ namespace TelbeLor
                     return;
                 }
 
-                matchText = regex1.Match(e.Data);
+                matchText = durationRegex.Match(e.Data);
                 if (matchText.Success)
                 {
                     int hour = Convert.ToInt32(matchText.Groups[1].Value);
