@@ -123,7 +123,7 @@ namespace TelbeLor
                     }));              
         }
              
-        private void DisplayLogs(UpgradeLog us)
+        private void DisplayLogs(UpgradeLog upgradeLog)
         {
             SettingConfigXml config=SettingConfigXml.GetInstance();
             if (config == null)
@@ -134,10 +134,10 @@ namespace TelbeLor
             switch (config.LanguageIndex)
             { 
                 case (int)TelbeLor.Language.English:                
-                    list = us.Logs;
+                    list = upgradeLog.Logs;
                     break;
                 case (int)TelbeLor.Language.Japanese:
-                    list = us.Logs_jp;
+                    list = upgradeLog.Logs_jp;
                     break;               
             }
             
