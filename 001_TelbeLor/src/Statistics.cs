@@ -34,7 +34,7 @@ namespace TelbeLor
         }
         public void Start(){
             try{
-                Init("UA-XXXXXXXX-X", "win-"+General.GetProduceName(), Account.Instance.UserID);
+                Init("UA-XXXXXXXX-X", "win-"+General.GetProductName(), Account.Instance.UserID);
                 // install.ini is deleted once handled, so Install or Upgrade is reported a single
                 // time per installer run.
                 string fileName = General.GetConfigPath() + "install.ini";

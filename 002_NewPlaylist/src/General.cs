@@ -44,7 +44,7 @@ public static class General
     /// <summary>
     /// The running program's name.
     /// </summary>
-    public static string GetProduceName()
+    public static string GetProductName()
     {
         return Assembly.GetEntryAssembly().GetName().Name;
     }
