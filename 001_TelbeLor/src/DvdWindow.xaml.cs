@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
-using LogHeplerNameSpace;
+using LogHelperNameSpace;
 
 namespace TelbeLor
 {

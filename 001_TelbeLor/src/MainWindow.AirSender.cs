@@ -9,7 +9,7 @@ using System.Windows.Controls;
 using System.Windows.Forms;
 using TelbeLor.style;
 using LibAirplayWrapper;
-using LogHeplerNameSpace;
+using LogHelperNameSpace;
 using Declarations;
 using MediaState = Declarations.MediaState;
 using Window = System.Windows.Window;

@@ -1,7 +1,7 @@
 using Declarations;
 using Declarations.Events;
 using LibAirplayWrapper;
-using LogHeplerNameSpace;
+using LogHelperNameSpace;
 using NewPlaylist;
 using System;
 using System.Drawing;

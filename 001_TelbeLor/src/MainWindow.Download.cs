@@ -1,4 +1,4 @@
-using LogHeplerNameSpace;
+using LogHelperNameSpace;
 using System;
 using System.Linq;
 using System.Windows;

@@ -195,7 +195,7 @@ namespace TelbeLor
             catch (Exception ex)
             {
                 // Logged rather than rethrown so a failure here stays off the dispatcher.
-                LogHeplerNameSpace.LogHelper.WriteLog(string.Format("Error in function staticTimer_Tick, {0}", ex.Message));
+                LogHelperNameSpace.LogHelper.WriteLog(string.Format("Error in function staticTimer_Tick, {0}", ex.Message));
             }
         }
 
@@ -359,7 +359,7 @@ namespace TelbeLor
             }
             catch (Exception ex)
             {
-                LogHeplerNameSpace.LogHelper.WriteLog(
+                LogHelperNameSpace.LogHelper.WriteLog(
                     string.Format("Init playlist manager failed, {0}", ex.Message));
             }
         }
@@ -389,13 +389,13 @@ namespace TelbeLor
                 }
                 catch (Exception ex)
                 {
-                    LogHeplerNameSpace.LogHelper.WriteLog(
+                    LogHelperNameSpace.LogHelper.WriteLog(
                         string.Format("Init listbox failed, {0}", ex.Message));
                 }
             }
             else
             {
-                LogHeplerNameSpace.LogHelper.WriteLog(
+                LogHelperNameSpace.LogHelper.WriteLog(
                     string.Format("Create playlist failed"));
             }
         }
@@ -430,7 +430,7 @@ namespace TelbeLor
             }
             catch (Exception ex)
             {
-                LogHeplerNameSpace.LogHelper.WriteLog(
+                LogHelperNameSpace.LogHelper.WriteLog(
                     string.Format("Init vlc player failed, {0}", ex.Message));
             }
         }

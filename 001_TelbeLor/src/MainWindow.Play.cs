@@ -94,7 +94,7 @@ namespace TelbeLor
             }
             catch (Exception ex)
             {
-                LogHeplerNameSpace.LogHelper.WriteLog(string.Format("Open file {0} failed, {1}", path, ex.Message));
+                LogHelperNameSpace.LogHelper.WriteLog(string.Format("Open file {0} failed, {1}", path, ex.Message));
             }
         }
 
@@ -292,7 +292,7 @@ namespace TelbeLor
             }
             catch (Exception ex)
             {
-                LogHeplerNameSpace.LogHelper.WriteLog(string.Format("Error in function Play, {0}", ex.Message));
+                LogHelperNameSpace.LogHelper.WriteLog(string.Format("Error in function Play, {0}", ex.Message));
             }
         }
 

@@ -7,7 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
-using LogHeplerNameSpace;
+using LogHelperNameSpace;
 
 namespace TelbeLor
 {

@@ -31,7 +31,7 @@ using LibAirplayWrapper;
 using System.Windows.Media.Imaging;
 using ICSharpCode.SharpZipLib.Zip;
 using Newtonsoft.Json.Linq;
-using LogHeplerNameSpace;
+using LogHelperNameSpace;
 
 namespace TelbeLor
 {

@@ -54,7 +54,7 @@ namespace TelbeLor
             }
             catch (System.Exception ex)
             {
-                LogHeplerNameSpace.LogHelper.WriteLog(string.Format("Error in function PasteAnalyzeBtn_Click, {0}", ex.Message));
+                LogHelperNameSpace.LogHelper.WriteLog(string.Format("Error in function PasteAnalyzeBtn_Click, {0}", ex.Message));
             }
         }
 
@@ -274,7 +274,7 @@ namespace TelbeLor
                 }
                 catch (System.Exception ex)
                 {
-                    LogHeplerNameSpace.LogHelper.WriteLog(string.Format("Error in function DownloadThreadFinish, {0}", ex.Message));
+                    LogHelperNameSpace.LogHelper.WriteLog(string.Format("Error in function DownloadThreadFinish, {0}", ex.Message));
                 }
             }));
         }
@@ -404,7 +404,7 @@ namespace TelbeLor
             }
             catch (Exception ex)
             {
-                LogHeplerNameSpace.LogHelper.WriteLog(string.Format("Error in function MergeFile, {0}", ex.Message));
+                LogHelperNameSpace.LogHelper.WriteLog(string.Format("Error in function MergeFile, {0}", ex.Message));
                 File.Delete(filepath);
             }
 
@@ -434,7 +434,7 @@ namespace TelbeLor
             }
             catch (Exception ex)
             {
-                LogHeplerNameSpace.LogHelper.WriteLog(string.Format("Error in function MergeFile, {0}", ex.Message));
+                LogHelperNameSpace.LogHelper.WriteLog(string.Format("Error in function MergeFile, {0}", ex.Message));
             }
         }
 

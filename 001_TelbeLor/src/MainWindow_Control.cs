@@ -394,7 +394,7 @@ namespace TelbeLor
                 }
                 catch (Exception ex)
                 {
-                    LogHeplerNameSpace.LogHelper.WriteLog(
+                    LogHelperNameSpace.LogHelper.WriteLog(
                         string.Format("Error in function AddFileBtn_Click, {0}", ex.Message));
                 }
             }

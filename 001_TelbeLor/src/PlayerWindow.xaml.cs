@@ -19,7 +19,7 @@ using TelbeLor.@global;
 using System.Threading;
 using System.Windows.Threading;
 using System.Linq;
-using LogHeplerNameSpace;
+using LogHelperNameSpace;
 
 using NanQi.Controls;
 

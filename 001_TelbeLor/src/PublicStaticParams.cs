@@ -153,7 +153,7 @@ namespace TelbeLor
             }
             catch (Exception ex)
             {
-                LogHeplerNameSpace.LogHelper.WriteLog(String.Format("Convert image source failed, {0}", ex.Message));
+                LogHelperNameSpace.LogHelper.WriteLog(String.Format("Convert image source failed, {0}", ex.Message));
             }
 
             return null;
@@ -598,7 +598,7 @@ namespace TelbeLor
                 proc.Start();
             }
             catch (Exception ex) {
-                LogHeplerNameSpace.LogHelper.WriteLog(String.Format("Open hd converter failed, {0}", ex.Message));
+                LogHelperNameSpace.LogHelper.WriteLog(String.Format("Open hd converter failed, {0}", ex.Message));
             } 
         }
 

@@ -46,7 +46,7 @@ namespace TelbeLor
             }
             catch (Exception ex)
             {
-                LogHeplerNameSpace.LogHelper.WriteLog(string.Format("Load radio preset failed, {0}", ex.Message));
+                LogHelperNameSpace.LogHelper.WriteLog(string.Format("Load radio preset failed, {0}", ex.Message));
             }
 
             return channels;

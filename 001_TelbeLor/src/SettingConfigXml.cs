@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using System.Windows.Media;
-using LogHeplerNameSpace;
+using LogHelperNameSpace;
 
 namespace TelbeLor
 {

@@ -4,7 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using WinForms = System.Windows.Forms;
 using Microsoft.Win32;
-using LogHeplerNameSpace;
+using LogHelperNameSpace;
 using System.IO;
 using NewPlaylist;
 using NanQi.Controls;

@@ -1,4 +1,4 @@
-using LogHeplerNameSpace;
+using LogHelperNameSpace;
 using System;
 
 namespace TelbeLor

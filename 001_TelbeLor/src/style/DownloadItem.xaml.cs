@@ -11,7 +11,7 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using System.IO;
 using TelbeLor.youtube;
-using LogHeplerNameSpace;
+using LogHelperNameSpace;
 
 namespace TelbeLor.style
 {

@@ -271,7 +271,7 @@ namespace TelbeLor.style
             }
             catch (Exception ex)
             {
-                LogHeplerNameSpace.LogHelper.WriteLog(string.Format("Error in function WhereBrowseImage_MouseDown, {0}", ex.Message));
+                LogHelperNameSpace.LogHelper.WriteLog(string.Format("Error in function WhereBrowseImage_MouseDown, {0}", ex.Message));
             }
         }
 

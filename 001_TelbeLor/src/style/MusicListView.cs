@@ -5,7 +5,7 @@ using System.Windows.Input;
 using System.Collections.Generic;
 using System.Windows.Media;
 using NewPlaylist;
-using LogHeplerNameSpace;
+using LogHelperNameSpace;
 using System.Windows.Threading;
 
 namespace TelbeLor.style

@@ -1,6 +1,6 @@
 namespace TelbeLor.style
 {
-    using LogHeplerNameSpace;
+    using LogHelperNameSpace;
     using NewPlaylist;
     using System;
     using System.Collections.Generic;

@@ -39,7 +39,7 @@ namespace TelbeLor.youtube
             }
             catch (Exception ex)
             {
-                LogHeplerNameSpace.LogHelper.WriteLog(string.Format("Check youtube version failed, {0}", ex.Message));
+                LogHelperNameSpace.LogHelper.WriteLog(string.Format("Check youtube version failed, {0}", ex.Message));
                 return "";
             }
         }

@@ -119,7 +119,7 @@ namespace TelbeLor.youtube
             }
             catch (Exception ex)
             {
-                LogHeplerNameSpace.LogHelper.WriteLog(string.Format("Stop downloader failed, {0}", ex.Message));
+                LogHelperNameSpace.LogHelper.WriteLog(string.Format("Stop downloader failed, {0}", ex.Message));
             }
         }
 

@@ -4,7 +4,7 @@ using TelbeLor;
 using System.IO;
 using TelbeLor.global;
 
-namespace LogHeplerNameSpace
+namespace LogHelperNameSpace
 {
     public class LogHelper
     {
