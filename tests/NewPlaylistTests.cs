@@ -413,7 +413,7 @@ namespace TelbeLor.Tests
             Assert.Equal(new[] { "1.mp3", "4.mp3", "3.mp3", "2.mp3" }, Paths(List("Local Audio")));
 
             list = List("Local Audio");
-            list.UpdateIndex(new List<uint> { list.MediaFiles[0].Index }, NewFile("none.mp3", MediaFileType.Audio));
+            WaitForThread(() => list.UpdateIndex(new List<uint> { list.MediaFiles[0].Index }, NewFile("none.mp3", MediaFileType.Audio)));
             Assert.Equal(new[] { "4.mp3", "3.mp3", "2.mp3", "1.mp3" }, Paths(list));
         }
 
